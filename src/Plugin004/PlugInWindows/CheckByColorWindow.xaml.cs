@@ -1,0 +1,104 @@
+using System.Windows;
+using System.Windows.Controls;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using Autodesk.Revit.UI.Selection;
+
+namespace PlugIn_Rev.PlugInWindows
+{
+    /// <summary>
+    /// CheckByColorWindow.xaml 的交互逻辑
+    /// </summary>
+    public partial class CheckByColorWindow : Window
+    {
+        Autodesk.Revit.UI.ExternalCommandData commandData;
+        public CheckByColorWindow(Autodesk.Revit.UI.ExternalCommandData commandData)
+        {
+            this.commandData = commandData;
+            this.InitializeComponent();
+        }
+        CheckByColorExecuteEvent Exc = null;
+        ExternalEvent eventHandler = null;
+        private void Window_Loaded(object sender, RoutedEventArgs e)
+        {
+            Exc = new CheckByColorExecuteEvent();
+            Exc.commandData = commandData;
+            Exc.buttonOK = this.button;
+            eventHandler = ExternalEvent.Create(Exc);
+        }
+
+
+        //一个整数变量，表示选择的按颜色标记模式
+        //1'楼板厚度；2'楼板偏移量；3'梁类型；4'梁偏移量；5'梁/板偏移量；6'墙类型；7'柱类型 
+        int fuctionkey = 0;
+        private void button_Click(object sender, RoutedEventArgs e)
+        {
+            Exc.datagrid = dataGrid;
+            if (radioButton1.IsChecked == true)
+            {
+                fuctionkey = 1;
+                dataGrid.Columns[1].Header = "楼板类型名称";
+            }
+            else if (radioButton2.IsChecked == true)
+            {
+                fuctionkey = 2;
+                dataGrid.Columns[1].Header = "楼板偏移量(mm)";
+            }
+            else if (radioButton3.IsChecked == true)
+            {
+                fuctionkey = 3;
+                dataGrid.Columns[1].Header = "梁段类型名称";
+            }
+            else if (radioButton4.IsChecked == true)
+            {
+                fuctionkey = 4;
+                dataGrid.Columns[1].Header = "梁段偏移量(mm)";
+            }
+            else if (radioButton5.IsChecked == true)
+            {
+                fuctionkey = 5;
+                dataGrid.Columns[1].Header = "梁/板偏移量(mm)";
+            }
+            else if (radioButton6.IsChecked == true)
+            {
+                fuctionkey = 6;
+                dataGrid.Columns[1].Header = "墙类型名称";
+            }
+            else if (radioButton7.IsChecked == true)
+            {
+                fuctionkey = 7;
+                dataGrid.Columns[1].Header = "柱类型名称";
+            }
+            Exc.key = fuctionkey;
+            eventHandler.Raise();
+
+            
+        }
+        private void button_Copy_Click(object sender, RoutedEventArgs e)
+        {
+            fuctionkey = 0;
+            Exc.key = fuctionkey;
+
+            eventHandler.Raise();
+            this.Close();
+        }
+
+        private void button_Copy2_Click(object sender, RoutedEventArgs e)
+        {
+            fuctionkey = -1;
+            Exc.key = fuctionkey;
+
+            eventHandler.Raise();
+            this.Close();
+        }
+
+    }
+    public class namedata
+    {
+        
+        public string Names { get; set; }
+        
+            
+        
+    }
+}
