@@ -11,9 +11,6 @@ namespace PlugIn_Rev
 {
     public partial class PlugInMethod
     {
-        [DllImport("user32.dll", EntryPoint = "SetActiveWindow")]
-        public static extern IntPtr SetActiveWindow(IntPtr hwnd);
-        IntPtr active;
         public void QuickBeamDim_Rev(Autodesk.Revit.DB.Document doc, Autodesk.Revit.DB.XYZ floormovedir, Autodesk.Revit.UI.UIView uiview, Autodesk.Revit.UI.Selection.Selection sel)
         {
             //活动窗口

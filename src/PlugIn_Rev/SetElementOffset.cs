@@ -12,8 +12,8 @@ using Autodesk.Revit.UI.Selection;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
 using Autodesk.Revit.Attributes;
-using PlugIn_Rev.MyClass;
-using PlugIn_Rev.MyWindows;
+using MyClass;
+using MyWindows;
 using PlugIn_Rev.PlugInWindows;
 #endregion
 

@@ -117,6 +117,7 @@ namespace PlugIn_Rev
             //添加标高表
             foreach (Level q in levList)
                 listBox1.Items.Add(q.Name);
+            PlugIn005001LoadComInfo();
 
             //选中活动标高
             Level ActiveLevel = doc.ActiveView.GenLevel;
@@ -220,6 +221,7 @@ namespace PlugIn_Rev
         //确定
         private void button_OK_Click(object sender, RoutedEventArgs e)
         {                        
+            PlugIn005001SaveComInfo();
             //创建插件数学方法类
             PlugInMethod PlugIn_Math = new PlugInMethod();
 

@@ -75,7 +75,7 @@ namespace PlugIn_Rev.PlugInWindows
 
         private void listBox_MouseUp(object sender, MouseButtonEventArgs e)
         {
-            this.Visibility = Visibility.Hidden;
+            this.Visibility = System.Windows.Visibility.Hidden;
             listBox.SelectedIndex = -1;
         }
         

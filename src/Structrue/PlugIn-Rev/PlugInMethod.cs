@@ -13,7 +13,7 @@ using System.Windows;
 
 namespace PlugIn_Rev
 {
-    public class PlugInMethod
+    public partial class PlugInMethod
     {
         /// <summary>
         /// 按照选区让楼板切梁

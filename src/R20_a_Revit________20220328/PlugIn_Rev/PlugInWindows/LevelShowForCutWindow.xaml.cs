@@ -45,7 +45,7 @@ namespace PlugIn_Rev
         private void button_Cancel_Click(object sender, RoutedEventArgs e)
         {
             flag = 0;
-            Visibility = Visibility.Hidden;
+            Visibility = System.Windows.Visibility.Hidden;
         }
         private void button1_Click(object sender, RoutedEventArgs e)
         {
@@ -175,7 +175,7 @@ namespace PlugIn_Rev
             else
             {
                 flag = 1;
-                Visibility = Visibility.Hidden;
+                Visibility = System.Windows.Visibility.Hidden;
             }
         }
 

@@ -14,7 +14,7 @@ using System.Windows.Forms;
 
 namespace PlugIn_Rev
 {
-    public class PlugInMethod
+    public partial class PlugInMethod
     {
 
 

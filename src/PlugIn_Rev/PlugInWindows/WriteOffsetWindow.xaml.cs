@@ -1,0 +1,47 @@
+// 写偏移量的窗口（WriteOffsetWindow.xaml 的交互逻辑）：循环中反复 ShowDialog，确定/取消只隐藏窗口
+using System.Windows;
+
+namespace PlugIn_Rev.PlugInWindows
+{
+    public partial class WriteOffsetWindow : Window
+    {
+        public int flag = 0;//1 确定，0 取消
+        public double offset = 0;//偏移量(mm)
+
+        public WriteOffsetWindow()
+        {
+            InitializeComponent();
+        }
+
+        private void Window_Activated(object sender, System.EventArgs e)
+        {
+            textBox.Focus();
+            textBox.SelectAll();
+        }
+
+        private void button_OK_Click(object sender, RoutedEventArgs e)
+        {
+            if (!double.TryParse(textBox.Text, out offset))
+            {
+                MessageBox.Show("请输入正确的偏移量数值"); return;
+            }
+            flag = 1;
+            Hide();
+        }
+
+        private void button_Cancel_Click(object sender, RoutedEventArgs e)
+        {
+            flag = 0;
+            Hide();
+        }
+
+        //点关闭按钮时只隐藏；窗口已隐藏时（程序调用 Close）才真正关闭
+        private void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)
+        {
+            if (!IsVisible) return;
+            flag = 0;
+            e.Cancel = true;
+            Hide();
+        }
+    }
+}
