@@ -4,6 +4,9 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.CompilerServices;
+
+[assembly: InternalsVisibleTo("PlugIn_Rev.Tests")]
 
 namespace Autodesk.Revit.DB
 {
