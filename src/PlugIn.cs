@@ -778,7 +778,7 @@ namespace PlugIn_Rev
             if (colorList == null)
             {
                 TaskDialog.Show("提示", "种类数量超出范围，操作失败！");
-                return floorTypeNameList;
+                return new List<string>();
             }
             //创建过滤器
             ICollection<ElementId> icoll = new List<ElementId>() { new ElementId(BuiltInCategory.OST_Floors) };

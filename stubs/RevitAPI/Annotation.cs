@@ -76,6 +76,7 @@ namespace Autodesk.Revit.DB
 
         public static ParameterFilterElement Create(Document document, string name, ICollection<ElementId> categories)
         {
+            if (document.Elements.OfType<ParameterFilterElement>().Any(x => x.Name == name)) throw new ArgumentException("过滤器名称“" + name + "”已被使用。");   // 同 Revit
             ParameterFilterElement f = new ParameterFilterElement { CategoryIds = categories.ToList() };
             f.Name = name;
             return document.AddElement(f);

@@ -238,6 +238,8 @@ namespace Autodesk.Revit.DB
                 // 视图专有图元随视图一起删除
                 foreach (Element owned in Elements.Where(o => o.OwnerViewId == id))
                     deleted.AddRange(Delete(new List<ElementId> { owned.Id }));
+                // 删除的过滤器从各视图中移除（Revit 亦如此）
+                if (e is ParameterFilterElement) foreach (View v in Elements.OfType<View>()) if (v.GetFilters().Contains(id)) v.RemoveFilter(id);
             }
             return deleted;
         }
