@@ -26,7 +26,12 @@ namespace Autodesk.Revit.DB
         public GeometryElement get_Geometry(Options options)
         {
             Solid s = BuildSolid();
-            return new GeometryElement(s == null ? new GeometryObject[0] : new GeometryObject[] { s });
+            if (s == null) return new GeometryElement(new GeometryObject[0]);
+            // 梁另有一条可见的定位线（带引用），同 Revit，尺寸标注以它为中心线参照
+            if ((this as FamilyInstance)?.StructuralType != StructuralType.Beam) return new GeometryElement(new GeometryObject[] { s });
+            Curve c = ((LocationCurve)Location).Curve, line = Line.CreateBound(c.GetEndPoint(0), c.GetEndPoint(1));
+            line.Reference = new Reference(Id, line);
+            return new GeometryElement(new GeometryObject[] { s, line });
         }
         public BoundingBoxXYZ get_BoundingBox(View view)
         {

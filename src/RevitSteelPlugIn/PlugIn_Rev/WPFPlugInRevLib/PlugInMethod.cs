@@ -71,7 +71,7 @@ namespace PlugIn_Rev
 
                             if (normal.IsAlmostEqualTo(new XYZ(0, 0, 1)) || normal.IsAlmostEqualTo(new XYZ(0, 0, -1)))
                             {
-                                if (face.GetEdgesAsCurveLoops().First().Count() < 4)
+                                if (face.GetEdgesAsCurveLoops().First().Count() >= 4)
                                 {
                                     foreach (Curve c in face.GetEdgesAsCurveLoops().First())
                                     {
@@ -192,7 +192,7 @@ namespace PlugIn_Rev
 
                             if (normal.IsAlmostEqualTo(new XYZ(0, 0, 1)) || normal.IsAlmostEqualTo(new XYZ(0, 0, -1)))
                             {
-                                if (face.GetEdgesAsCurveLoops().First().Count() < 4)
+                                if (face.GetEdgesAsCurveLoops().First().Count() >= 4)
                                 {
                                     foreach (Curve c in face.GetEdgesAsCurveLoops().First())
                                     {
