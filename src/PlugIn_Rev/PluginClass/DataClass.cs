@@ -27,7 +27,10 @@ namespace PlugIn_Rev
     public static class CalculateForBeam { }
 }
 
-namespace ProjectPub_Rev
+//十个文件 using 它，其中的类型都没有用到
+namespace ProjectPub_Rev { }
+
+namespace PlugIn_Rev.PlugInWindows
 {
     //绑定测试窗口 asasdsasdasdasd 的数据
     public class AAAData : INotifyPropertyChanged
