@@ -12,7 +12,7 @@ namespace Autodesk.Revit.DB
 {
     public class ElementId : IEquatable<ElementId>
     {
-        public static readonly ElementId InvalidElementId = new ElementId(-1);
+        internal static readonly ElementId InvalidElementId = new ElementId(-1);
         public ElementId(int id) { IntegerValue = id; }
         public ElementId(BuiltInParameter parameter) { IntegerValue = (int)parameter; }
         public ElementId(BuiltInCategory category) { IntegerValue = (int)category; }
@@ -86,13 +86,12 @@ namespace Autodesk.Revit.DB
         public Definition Definition { get; }
         internal object Value { get { return Getter != null ? Getter() : value; } }
         public double AsDouble() { object v = Value; return v is double ? (double)v : v is int ? (int)v : 0; }
-        public int AsInteger() { object v = Value; return v is int ? (int)v : v is double ? (int)(double)v : 0; }
+        internal int AsInteger() { object v = Value; return v is int ? (int)v : v is double ? (int)(double)v : 0; }
         public string AsString() { object v = Value; return v is string ? (string)v : null; }
         public ElementId AsElementId() { return Value as ElementId ?? ElementId.InvalidElementId; }
         public bool Set(double v) { return SetValue(v); }
         public bool Set(int v) { return SetValue(v); }
         public bool Set(string v) { return SetValue(v); }
-        public bool Set(ElementId v) { return SetValue(v); }
         bool SetValue(object v)
         {
             object old = Value;

@@ -9,8 +9,3 @@ void *SetActiveWindow(void *hwnd)
     active = hwnd;
     return previous;
 }
-
-void *GetActiveWindow(void)
-{
-    return active;
-}
