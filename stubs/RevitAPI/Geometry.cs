@@ -230,8 +230,10 @@ namespace Autodesk.Revit.DB
         }
 
         // 分离轴检验：两个凸棱柱体积重叠时为真（仅接触不算）
-        internal bool Intersects(Solid other)
+        // touching 为 true 时，仅面接触也算相交（连接几何用）
+        internal bool Intersects(Solid other, bool touching = false)
         {
+            double tol = touching ? -1e-6 : 1e-6;
             if (Volume <= 1e-9 || other.Volume <= 1e-9) return false;
             List<XYZ> axes = faces.Concat(other.faces).Select(f => f.Normal).ToList();
             foreach (Edge a in edges)
@@ -243,7 +245,7 @@ namespace Autodesk.Revit.DB
                 XYZ u = axis.Normalize();
                 double minA = Vertices.Min(v => v.DotProduct(u)), maxA = Vertices.Max(v => v.DotProduct(u));
                 double minB = other.Vertices.Min(v => v.DotProduct(u)), maxB = other.Vertices.Max(v => v.DotProduct(u));
-                if (maxA <= minB + 1e-6 || maxB <= minA + 1e-6) return false;
+                if (maxA <= minB + tol || maxB <= minA + tol) return false;
             }
             return true;
         }

@@ -577,8 +577,8 @@ namespace Autodesk.Revit.DB
         public static void JoinGeometry(Document document, Element firstElement, Element secondElement)
         {
             Solid a = firstElement.BuildSolid(), b = secondElement.BuildSolid();
-            if (Find(document, firstElement, secondElement) != null || a == null || b == null || !a.Intersects(b))
-                throw new ArgumentException("所选图元不相交，无法连接。");
+            if (Find(document, firstElement, secondElement) != null || a == null || b == null || !a.Intersects(b, true))
+                throw new ArgumentException("所选图元不相交，无法连接。");   // Revit 连接相交或共面的图元
             ElementId[] j = { firstElement.Id, secondElement.Id };
             document.Joins.Add(j);
             document.Record(() => document.Joins.Remove(j));
