@@ -183,6 +183,7 @@ namespace Autodesk.Revit.DB
                     break;
                 case StructuralType.Column:
                     fi.AddParameter(BuiltInParameter.FAMILY_BASE_LEVEL_PARAM, "底部标高", () => fi.LevelId);
+                    fi.AddParameter(BuiltInParameter.FAMILY_TOP_LEVEL_PARAM, "顶部标高", () => fi.TopLevelId);
                     break;
                 case StructuralType.Footing:
                     fi.AddParameter(BuiltInParameter.SCHEDULE_BASE_LEVEL_PARAM, "标高", () => fi.LevelId);

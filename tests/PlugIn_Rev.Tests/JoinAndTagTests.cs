@@ -1,4 +1,4 @@
-// 连接与剪切、构件尺寸标注：按 JoinAndCutElement、TagElementSize 命令调用 PlugInMethod 的方式运行（两命令的窗口是 WPF，在此不能运行）
+// 连接与剪切经 JoinAndCutElement 的逐层方法运行；构件尺寸标注按 TagElementSize 命令调用 PlugInMethod 的方式运行（两命令的窗口是 WPF，在此不能运行）
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -10,33 +10,20 @@ namespace PlugIn_Rev.Tests
     public class JoinAndTagTests
     {
         // ---------- 连接与剪切 ----------
-        // 2F：柱以 2F 为底部标高（底部偏移 -600 伸入梁高）、梁、墙（顶部约束 2F）、板两两相交；3F 的梁只与柱相交
+        // 柱 1F→2F、2F 的梁、墙 1F→2F、2F 的板两两相交；柱 2F→3F 只在底面碰到 2F 的梁
         const string Floor2F = @"
-column KZ-500x500 2F 3F 0 0 -600 0
+column KZ-500x500 1F 2F 0 0
 beam KL-300x600 2F 0 0 6000 0
 wall 剪力墙-200 1F 2F 0 0 0 6000
 floor 楼板-120 2F 0 0 6000 6000
-beam L-200x400 3F 0 -1000 0 1000
+column KZ-500x500 2F 3F 0 0
 ";
 
-        // 同 JoinAndCutElement 对一个楼层所做；true 为窗口按钮的缺省文字（柱 剪切 墙/板，墙 剪切 梁/板，梁 剪切 板），两个连接勾选框都勾上
+        // JoinAndCutElement 对一个楼层所做；true 为窗口按钮的缺省文字（柱 剪切 墙/板，墙 剪切 梁/板，梁 剪切 板），false 为点击后的文字，两个连接勾选框都勾上
         static void JoinAndCut(TestModel m, string lev, bool zq, bool zb, bool ql, bool qb, bool lb)
         {
-            PlugInMethod f = new PlugInMethod();
-            Document doc = m.Doc; Options opt = new Options(); Level level = m.Level(lev);
-            List<Element> col = f.GetColumnCollectorByLevel_Rev(doc, level).ToList();
-            List<Element> beam = f.GetBeamCollectorByLevel_Rev(doc, level).ToList();
-            List<Element> wall = f.GetWallCollectorByLevel_Rev(doc, level).ToList();
-            List<Element> floor = f.GetFloorCollectorByLevel_Rev(doc, level).ToList();
-            Tran(doc, () =>
-            {
-                f.LetColumnCutBeamBySelected_Rev(doc, col, beam, opt);
-                if (zq) f.LetColumnCutWallBySelected_Rev(doc, col, wall, opt); else f.LetWallCutColumnBySelected_Rev(doc, wall, col, opt);
-                if (zb) f.LetColumnCutFloorBySelected_Rev(doc, col, floor, opt); else f.LetFloorCutColumnBySelected_Rev(doc, floor, col, opt);
-                if (ql) f.LetWallCutBeamBySelected_Rev(doc, wall, beam, opt); else f.LetBeamCutWallBySelected_Rev(doc, beam, wall, opt);
-                if (qb) f.LetWallCutFloorBySelected_Rev(doc, wall, floor, opt); else f.LetFloorCutWallBySelected_Rev(doc, floor, wall, opt);
-                if (lb) f.LetBeamCutFloorBySelected_Rev(doc, beam, floor, opt); else f.LetFloorCutBeamBySelected_Rev(doc, floor, beam, opt);
-            });
+            Tran(m.Doc, () => new JoinAndCutElement().JoinAndCutByLevel(m.Doc, m.Level(lev), "柱 剪切 梁", zq ? "柱 剪切 墙" : "墙 剪切 柱",
+                zb ? "柱 剪切 板" : "板 剪切 柱", ql ? "墙 剪切 梁" : "梁 剪切 墙", qb ? "墙 剪切 板" : "板 剪切 墙", lb ? "梁 剪切 板" : "板 剪切 梁", true, true));
         }
 
         static void Tran(Document doc, Action a) { Transaction t = new Transaction(doc, "测试"); t.Start(); a(); t.Commit(); }
@@ -49,14 +36,14 @@ beam L-200x400 3F 0 -1000 0 1000
         {
             TestModel m = new TestModel(Floor2F);
             FamilyInstance[] fi = m.All<FamilyInstance>();
-            Element c = fi[0], b = fi[1], b3 = fi[2], w = m.All<Wall>()[0], fl = m.All<Floor>()[0];
+            Element c = fi[0], b = fi[1], c3 = fi[2], w = m.All<Wall>()[0], fl = m.All<Floor>()[0];
 
             JoinAndCut(m, "2F", true, true, true, true, true);
 
             Assert.True(Cuts(m, c, b) && Cuts(m, c, w) && Cuts(m, c, fl));
             Assert.True(Cuts(m, w, b) && Cuts(m, w, fl) && Cuts(m, b, fl));
-            // 3F 的梁不在 2F 的梁中：不连接
-            Assert.False(JoinGeometryUtils.AreElementsJoined(m.Doc, c, b3));
+            // 2F→3F 的柱不穿过 2F 的梁：不连接
+            Assert.False(JoinGeometryUtils.AreElementsJoined(m.Doc, c3, b));
             Assert.Equal(6, m.Doc.Joins.Count);
         }
 

@@ -51,42 +51,50 @@ namespace PlugIn_Rev
             string qb = jcWindow.buttonQB.Content as string;
             string lb = jcWindow.buttonLB.Content as string;
 
-            PlugInMethod plugFun = new PlugInMethod();
-            Options opt = new Options();
             Transaction tran = new Transaction(doc, "连接与剪切");
             tran.Start();
             foreach (object levName in jcWindow.lsfcWindow.listBox2.Items)
             {
                 Level lev = jcWindow.levList.Find(l => l.Name == levName as string);
                 if (lev == null) continue;
-                List<Element> colList = plugFun.GetColumnCollectorByLevel_Rev(doc, lev).ToList();
-                List<Element> beamList = plugFun.GetBeamCollectorByLevel_Rev(doc, lev).ToList();
-                List<Element> wallList = plugFun.GetWallCollectorByLevel_Rev(doc, lev).ToList();
-                List<Element> floorList = plugFun.GetFloorCollectorByLevel_Rev(doc, lev).ToList();
-
-                //柱与梁
-                if (zl == "柱 剪切 梁") plugFun.LetColumnCutBeamBySelected_Rev(doc, colList, beamList, opt);
-                //柱与墙
-                if (zq == "柱 剪切 墙") plugFun.LetColumnCutWallBySelected_Rev(doc, colList, wallList, opt);
-                else plugFun.LetWallCutColumnBySelected_Rev(doc, wallList, colList, opt);
-                //柱与板（板与柱连接）
-                if (jcWindow.checkBox_bz.IsChecked == true)
-                {
-                    if (zb == "柱 剪切 板") plugFun.LetColumnCutFloorBySelected_Rev(doc, colList, floorList, opt);
-                    else plugFun.LetFloorCutColumnBySelected_Rev(doc, floorList, colList, opt);
-                }
-                //墙与梁
-                if (ql == "墙 剪切 梁") plugFun.LetWallCutBeamBySelected_Rev(doc, wallList, beamList, opt);
-                else plugFun.LetBeamCutWallBySelected_Rev(doc, beamList, wallList, opt);
-                //墙与板
-                if (qb == "墙 剪切 板") plugFun.LetWallCutFloorBySelected_Rev(doc, wallList, floorList, opt);
-                else plugFun.LetFloorCutWallBySelected_Rev(doc, floorList, wallList, opt);
-                //梁与板（板剪切梁时须勾选梁与板连接）
-                if (lb == "梁 剪切 板") plugFun.LetBeamCutFloorBySelected_Rev(doc, beamList, floorList, opt);
-                else if (jcWindow.checkBox_lb.IsChecked == true) plugFun.LetFloorCutBeamBySelected_Rev(doc, floorList, beamList, opt);
+                JoinAndCutByLevel(doc, lev, zl, zq, zb, ql, qb, lb, jcWindow.checkBox_bz.IsChecked == true, jcWindow.checkBox_lb.IsChecked == true);
             }
             tran.Commit();
             return Result.Succeeded;
+        }
+
+        //对一个楼层按按钮所示的顺序连接并剪切（不含窗口）：柱取顶部标高为该层的（穿过该层的梁、板），墙也取顶部约束为该层的
+        public void JoinAndCutByLevel(Document doc, Level lev, string zl, string zq, string zb, string ql, string qb, string lb, bool joinFloorColumn, bool joinBeamFloor)
+        {
+            PlugInMethod plugFun = new PlugInMethod();
+            Options opt = new Options();
+            ElementParameterFilter topFilter = new ElementParameterFilter(new FilterElementIdRule(
+                new ParameterValueProvider(new ElementId((int)BuiltInParameter.FAMILY_TOP_LEVEL_PARAM)), new FilterNumericEquals(), lev.Id));
+            List<Element> colList = new FilteredElementCollector(doc).OfCategory(BuiltInCategory.OST_StructuralColumns).OfClass(typeof(FamilyInstance)).WherePasses(topFilter).ToList();
+            List<Element> beamList = plugFun.GetBeamCollectorByLevel_Rev(doc, lev).ToList();
+            List<Element> wallList = plugFun.GetWallCollectorByLevel_Rev(doc, lev).ToList();
+            List<Element> floorList = plugFun.GetFloorCollectorByLevel_Rev(doc, lev).ToList();
+
+            //柱与梁
+            if (zl == "柱 剪切 梁") plugFun.LetColumnCutBeamBySelected_Rev(doc, colList, beamList, opt);
+            //柱与墙
+            if (zq == "柱 剪切 墙") plugFun.LetColumnCutWallBySelected_Rev(doc, colList, wallList, opt);
+            else plugFun.LetWallCutColumnBySelected_Rev(doc, wallList, colList, opt);
+            //柱与板（板与柱连接）
+            if (joinFloorColumn)
+            {
+                if (zb == "柱 剪切 板") plugFun.LetColumnCutFloorBySelected_Rev(doc, colList, floorList, opt);
+                else plugFun.LetFloorCutColumnBySelected_Rev(doc, floorList, colList, opt);
+            }
+            //墙与梁
+            if (ql == "墙 剪切 梁") plugFun.LetWallCutBeamBySelected_Rev(doc, wallList, beamList, opt);
+            else plugFun.LetBeamCutWallBySelected_Rev(doc, beamList, wallList, opt);
+            //墙与板
+            if (qb == "墙 剪切 板") plugFun.LetWallCutFloorBySelected_Rev(doc, wallList, floorList, opt);
+            else plugFun.LetFloorCutWallBySelected_Rev(doc, floorList, wallList, opt);
+            //梁与板（板剪切梁时须勾选梁与板连接）
+            if (lb == "梁 剪切 板") plugFun.LetBeamCutFloorBySelected_Rev(doc, beamList, floorList, opt);
+            else if (joinBeamFloor) plugFun.LetFloorCutBeamBySelected_Rev(doc, floorList, beamList, opt);
         }
     }
 }
