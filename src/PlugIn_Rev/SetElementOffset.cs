@@ -98,7 +98,7 @@ namespace PlugIn_Rev
                             return Result.Succeeded;
                         }
                     }
-                    for (int i = 5; i < strList.Count; i++)
+                    for (int i = 5; i < strList.Count - 3; i++)
                     {
                         levelNamesList.Add(strList[i]);
                         levelInfor += (strList[i] + "，");
@@ -195,6 +195,8 @@ namespace PlugIn_Rev
                             foreach (Element element in beamList)
                             {
                                 Parameter parameter = element.get_Parameter(BuiltInParameter.STRUCTURAL_BEAM_END0_ELEVATION);
+                                parameter.Set(UnitUtils.Convert(writeOffsetForm.offset, DisplayUnitType.DUT_MILLIMETERS, DisplayUnitType.DUT_DECIMAL_FEET));
+                                parameter = element.get_Parameter(BuiltInParameter.STRUCTURAL_BEAM_END1_ELEVATION);
                                 parameter.Set(UnitUtils.Convert(writeOffsetForm.offset, DisplayUnitType.DUT_MILLIMETERS, DisplayUnitType.DUT_DECIMAL_FEET));
                             }
                             foreach (Element element in floorList)

@@ -202,6 +202,19 @@ namespace PlugIn_Rev.Tests
             Assert.Equal(new[] { 500.0, 800 }, new[] { "A", "B" }.Select(n => Par(f, n)));
         }
 
+        [Fact]
+        public void MakePlateHoleLine_LineAcrossZeroDegreesWithThirdPointOnLeftKeepsPickOrder()
+        {
+            // 点 1→2 方位 348.7°，第三点方位 15.3°（在线左侧）
+            TestModel m = new TestModel("symbol detail 板洞线 板洞线 a=0\n");
+            TestModel.Input("5000 5000", "6000 4800", "6100 5300", "");
+            new PlugInMethod().MakePlateHoleLine_Rev(m.Doc, View(m), m.All<FamilySymbol>().Single(s => s.Name == "板洞线"), m.UIDoc.Selection);
+
+            FamilyInstance f = Details(m).Single();
+            Assert.Equal(new[] { 5000.0, 5000, 6000, 4800, 3600 }, Ends(f));
+            Assert.Equal(new[] { 1019.804, 891.434 }, new[] { "A", "a" }.Select(n => Par(f, n)));
+        }
+
         static FamilyInstance[] SectionLines(params string[] picks)
         {
             TestModel m = new TestModel("symbol detail 折断线 折断线 长度=0\n");

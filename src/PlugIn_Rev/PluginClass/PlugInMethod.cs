@@ -72,7 +72,7 @@ namespace PlugIn_Rev
                 MyClass.CMyPoint point2 = new MyClass.CMyPoint(revitpoint2.X, revitpoint2.Y, 0);
                 double az01 = MyMath.MathCal.GetAzimuth(new MyClass.CMyLine(point0, point1), point0);
                 double az02 = MyMath.MathCal.GetAzimuth(new MyClass.CMyLine(point0, point2), point0);
-                if ((az02 < az01) ||
+                if (((az02 < az01) && !(((az01 > 270) && (az01 < 360)) && ((az02 >= 0) && (az02 < 90)))) ||
                         (((az02 > 270) && (az02 < 360)) && ((az01 >= 0) && (az01 < 90))))
                 {
                     MyClass.CMyPoint temppoint = point1;

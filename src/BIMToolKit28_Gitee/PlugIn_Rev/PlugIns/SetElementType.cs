@@ -107,7 +107,7 @@ namespace PlugIn_Rev
                     }
                 }
 
-                for (int i = 5; i < typewithLevel.Count; i++)
+                for (int i = 5; i < typewithLevel.Count - 3; i++)
                 {
                     typeCollection.Add(typewithLevel[i]);
                     levelPrompt += typewithLevel[i] + "，";

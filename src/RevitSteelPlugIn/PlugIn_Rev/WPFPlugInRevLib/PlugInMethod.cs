@@ -116,7 +116,7 @@ namespace PlugIn_Rev
 
                                         if (normal.IsAlmostEqualTo(new XYZ(0, 0, 1)) || normal.IsAlmostEqualTo(new XYZ(0, 0, -1)))
                                         {
-                                            if (face.GetEdgesAsCurveLoops().First().Count() < 4)
+                                            if (face.GetEdgesAsCurveLoops().First().Count() >= 4)
                                             {
                                                 foreach (Curve c in face.GetEdgesAsCurveLoops().First())
                                                 {
