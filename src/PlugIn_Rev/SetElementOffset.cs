@@ -103,7 +103,7 @@ namespace PlugIn_Rev
                         levelNamesList.Add(strList[i]);
                         levelInfor += (strList[i] + "，");
                     }
-                    typeInfor += strList[0] + strList[1] + strList[2] + ")  ";
+                    typeInfor += strList[0] + strList[1] + strList[2] + strList[3] + ")  ";
                 }
                 levelInfor = typeInfor + levelInfor + "  " + "#框选需要错层的构件，然后设置偏移值......";
                 Transaction transaction = new Autodesk.Revit.DB.Transaction(doc, "层间编辑-构件错层");

@@ -84,7 +84,7 @@ namespace PlugIn_Rev
             {
                 typeCollection.Add(doc.ActiveView.GenLevel.Name);
                 levelPrompt += "当前视图对应标高(" + doc.ActiveView.GenLevel.Name + ")";
-                typePrompt += typewithLevel[0] + typewithLevel[1] + typewithLevel[2] + ")  ";
+                typePrompt += typewithLevel[0] + typewithLevel[1] + typewithLevel[2] + typewithLevel[3] + ")  ";
             }
             else
             {
@@ -113,7 +113,7 @@ namespace PlugIn_Rev
                     typeCollection.Add(typewithLevel[i]);
                     levelPrompt += typewithLevel[i] + "，";
                 }
-                typePrompt += typewithLevel[0] + typewithLevel[1] + typewithLevel[2] + ")  ";
+                typePrompt += typewithLevel[0] + typewithLevel[1] + typewithLevel[2] + typewithLevel[3] + ")  ";
             }
             levelPrompt = typePrompt + levelPrompt + "  #框选需要删除的构件......";
             #endregion

@@ -83,7 +83,7 @@ namespace PlugIn_Rev
             {
                 typeCollection.Add(doc.ActiveView.GenLevel.Name);
                 levelPrompt += "当前视图对应标高(" + doc.ActiveView.GenLevel.Name + ")";
-                typePrompt += typewithLevel[0] + typewithLevel[1] + typewithLevel[2] + ")  ";
+                typePrompt += typewithLevel[0] + typewithLevel[1] + typewithLevel[2] + typewithLevel[3] + ")  ";
             }
             else
             {
@@ -112,7 +112,7 @@ namespace PlugIn_Rev
                     typeCollection.Add(typewithLevel[i]);
                     levelPrompt += typewithLevel[i] + "，";
                 }
-                typePrompt += typewithLevel[0] + typewithLevel[1] + typewithLevel[2] + ")  ";
+                typePrompt += typewithLevel[0] + typewithLevel[1] + typewithLevel[2] + typewithLevel[3] + ")  ";
             }
             levelPrompt = typePrompt + levelPrompt + "  #框选构件，然后设置修改......";
             #endregion
@@ -314,9 +314,10 @@ namespace PlugIn_Rev
                     FilteredElementCollector tyIDs = new FilteredElementCollector(doc);
                     tyIDs.OfCategory(BuiltInCategory.OST_StructuralFraming).OfClass(typeof(FamilySymbol));
                     FamilySymbol myFS = null;
+                    int n = 0;//按下拉框中的序号取类型（不同族可有同名类型）
                     foreach (Element tId in tyIDs)
                     {
-                        if (tId.Name == ctWindow.comboBox_Beam.Text)
+                        if (n++ == ctWindow.comboBox_Beam.SelectedIndex)
                             myFS = tId as FamilySymbol;
                     }
                     if (myFS != null) (w as FamilyInstance).Symbol = myFS;
@@ -328,9 +329,10 @@ namespace PlugIn_Rev
                     FilteredElementCollector tyIDs = new FilteredElementCollector(doc);
                     tyIDs.OfCategory(BuiltInCategory.OST_StructuralColumns).OfClass(typeof(FamilySymbol));
                     FamilySymbol myFS = null;
+                    int n = 0;
                     foreach (Element tId in tyIDs)
                     {
-                        if (tId.Name == ctWindow.comboBox_Column.Text)
+                        if (n++ == ctWindow.comboBox_Column.SelectedIndex)
                             myFS = tId as FamilySymbol;
                     }
                     if (myFS != null) (w as FamilyInstance).Symbol = myFS;
@@ -342,9 +344,10 @@ namespace PlugIn_Rev
                     FilteredElementCollector tyIDs = new FilteredElementCollector(doc);
                     tyIDs.OfClass(typeof(WallType));
                     WallType myFS = null;
+                    int n = 0;
                     foreach (Element tId in tyIDs)
                     {
-                        if (tId.Name == ctWindow.comboBox_Wall.Text)
+                        if (n++ == ctWindow.comboBox_Wall.SelectedIndex)
                             myFS = tId as WallType;
                     }
                     if (myFS != null) (w as Wall).WallType = myFS;
@@ -356,9 +359,10 @@ namespace PlugIn_Rev
                     FilteredElementCollector tyIDs = new FilteredElementCollector(doc);
                     tyIDs.OfClass(typeof(FloorType));
                     FloorType myFS = null;
+                    int n = 0;
                     foreach (Element tId in tyIDs)
                     {
-                        if (tId.Name == ctWindow.comboBox_Floor.Text)
+                        if (n++ == ctWindow.comboBox_Floor.SelectedIndex)
                             myFS = tId as FloorType;
                     }
                     if (myFS != null) (w as Floor).FloorType = myFS;
