@@ -215,6 +215,7 @@ namespace PlugIn_Rev
                             options1.IncludeNonVisibleObjects = true;
 
                             ReferenceArray refarray2 = new ReferenceArray();
+                            List<int> delindex = new List<int>();//被边缘线替代的中心线参照的序号
                             Autodesk.Revit.DB.Curve linedir1 = (beamlis.First().Location as LocationCurve).Curve;
                             XYZ linedir2 = (linedir1.GetEndPoint(1) - linedir1.GetEndPoint(0)).Normalize();
                             //先循环获取中心线以及它的面域
@@ -222,6 +223,7 @@ namespace PlugIn_Rev
                             {
                                 GeometryElement geoelement = beamelem.get_Geometry(options1);
                                 int linefamilyflag = 0;
+                                int linecount = linelocs.Count;
                                 foreach (GeometryObject geoobj in geoelement)
                                 {
                                     //通过这个获取中心线
@@ -231,6 +233,8 @@ namespace PlugIn_Rev
                                         break;
                                     }
                                 }
+                                //没有可见中心线的梁记为空，中心线与边缘线按梁一一对应
+                                if (linelocs.Count == linecount) linelocs.Add(null);
                                 foreach (GeometryObject geoobj in geoelement)
                                 {
                                     Solid geoitem = geoobj as Solid;
@@ -241,6 +245,7 @@ namespace PlugIn_Rev
                                     List<Edge> twoboundary = PlugInCommonTool.GetLineEdgeForDim( linedir2, geoitem);
                                     leftboundry.Add(twoboundary[0]);
                                     rightboundry.Add(twoboundary[1]);
+                                    break;//每根梁只取一个实体
                                 }
                                 //获取面域
                                 if (linefamilyflag == 0)
@@ -261,6 +266,7 @@ namespace PlugIn_Rev
                                                 List<Edge> twoboundary = PlugInCommonTool.GetLineEdgeForDim( linedir2, geoitem);
                                                 leftboundry.Add(twoboundary[0]);
                                                 rightboundry.Add(twoboundary[1]);
+                                                break;
                                             }
                                         }
                                     }
@@ -418,6 +424,7 @@ namespace PlugIn_Rev
                                     if (collector != null && collector.Count<Element>() > 0)
                                     {
                                         nullflag = 1;
+                                        collector.Dispose();
                                         break;
                                     }
                                     collector.Dispose();
@@ -442,7 +449,7 @@ namespace PlugIn_Rev
                                     if (linelocs[k + 1] != null)
                                     {
                                         int mindex = linerightboundry.IndexOf(linelocs[k + 1]);
-                                        refarray2[mindex] = null;
+                                        delindex.Add(mindex);
                                     }
 
                                 }
@@ -473,12 +480,12 @@ namespace PlugIn_Rev
                                     if (linelocs[k] != null)
                                     {
                                         int mindex = linerightboundry.IndexOf(linelocs[k]);
-                                        refarray2[mindex] = null;
+                                        delindex.Add(mindex);
                                     }
                                     if (linelocs[k + 1] != null)
                                     {
                                         int mindex = linerightboundry.IndexOf(linelocs[k + 1]);
-                                        refarray2[mindex] = null;
+                                        delindex.Add(mindex);
                                     }
                                 }
                                 else if (lineleftboundry[k] == null && lineleftboundry[k + 1] != null)
@@ -496,7 +503,7 @@ namespace PlugIn_Rev
                                     if (linelocs[k] != null)
                                     {
                                         int mindex = linerightboundry.IndexOf(linelocs[k]);
-                                        refarray2[mindex] = null;
+                                        delindex.Add(mindex);
                                     }
                                 }
                                 else continue;
@@ -508,6 +515,10 @@ namespace PlugIn_Rev
                             XYZ linedirg = ((beamlis[0].Location as LocationCurve).Curve as Autodesk.Revit.DB.Line).Direction;
                             XYZ projectdir = PlugInCommonTool.GetVerticalDir(linedirg, 1);
                             Autodesk.Revit.DB.Line dimline = Autodesk.Revit.DB.Line.CreateBound(beamp0, beamp0 + projectdir);
+                            ReferenceArray refarray3 = new ReferenceArray();
+                            for (int r = 0; r < refarray2.Size; ++r)
+                                if (!delindex.Contains(r)) refarray3.Append(refarray2[r]);
+                            refarray2 = refarray3;
                             if (refarray2.Size <= 1)
                             {
                                 trans.Commit();

@@ -376,7 +376,7 @@ namespace PlugIn_Rev
                 double k = 999999;
                 XYZ optimizepoint = null;
                 GeometryElement geometry = elem.get_Geometry(op);
-                Transform tran = null;
+                Transform tran = (elem as FamilyInstance).GetTransform();//被连接或剪切的梁没有 GeometryInstance，取实例自身的变换
                 foreach (GeometryObject geoobj in geometry)
                     if (geoobj is GeometryInstance)
                         tran = (geoobj as GeometryInstance).Transform;

@@ -142,7 +142,7 @@ namespace PlugIn_Rev
                     foreach (Element item in collector)
                     {
                         Wall wall = item as Wall;
-                        if ((wall.Location as LocationCurve).Curve is Arc)
+                        if ((wall.Location as LocationCurve).Curve is Arc || wall.WallType.get_Parameter(BuiltInParameter.WALL_ATTR_WIDTH_PARAM) == null)
                             continue;
                         double halfWidth = wall.WallType.get_Parameter(BuiltInParameter.WALL_ATTR_WIDTH_PARAM).AsDouble() / 2;
                         XYZ t1 = PlugInCommonTool.LetPointForm3Dto2D((wall.Location as LocationCurve).Curve.GetEndPoint(0));
@@ -159,7 +159,7 @@ namespace PlugIn_Rev
                         XYZ taghead = PlugInCommonTool.LetPointForm3Dto2D(item.TagHeadPosition);
                         Line tmp1 = Line.CreateBound(taghead + new XYZ(0, 270 / 304.8 * doc.ActiveView.Scale / 100, 0),
                             taghead + new XYZ(975 / 304.8 * doc.ActiveView.Scale / 100, 270 / 304.8 * doc.ActiveView.Scale / 100, 0));
-                        double textLenth = item.TagText.Count() * 120 / 2 * doc.ActiveView.Scale / 100;
+                        double textLenth = item.TagText.Count() * 120 / 2;
 
                         Line tmp2 = Line.CreateBound(taghead + new XYZ((555 + textLenth + 128) / 304.8 * doc.ActiveView.Scale / 100, 555 / 304.8 * doc.ActiveView.Scale / 100, 0),
                             taghead + new XYZ((555 - textLenth - 128) / 304.8 * doc.ActiveView.Scale / 100, 555 / 304.8 * doc.ActiveView.Scale / 100, 0));

@@ -405,7 +405,8 @@ namespace Autodesk.Revit.Creation
 
         public Dimension NewDimension(View view, Line line, ReferenceArray references)
         {
-            List<Reference> refs = references.Cast<Reference>().Where(r => r != null).ToList();
+            List<Reference> refs = references.Cast<Reference>().ToList();
+            if (refs.Contains(null)) throw new ArgumentNullException("references");
             if (refs.Count < 2) throw new ArgumentException("尺寸标注至少需要两个参照。");
             return doc.AddElement(new Dimension(line, refs) { OwnerViewId = view.Id });
         }

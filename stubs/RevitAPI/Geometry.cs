@@ -64,7 +64,11 @@ namespace Autodesk.Revit.DB
         internal GeometryElement(IEnumerable<GeometryObject> objects) { this.objects = objects.ToList(); }
         public IEnumerator<GeometryObject> GetEnumerator() { return objects.GetEnumerator(); }
         IEnumerator IEnumerable.GetEnumerator() { return GetEnumerator(); }
-        public GeometryElement GetTransformed(Transform transform) { return new GeometryElement(objects); }
+        public GeometryElement GetTransformed(Transform transform)
+        {
+            if (transform == null) throw new ArgumentNullException("transform");
+            return new GeometryElement(objects);
+        }
     }
 
     public class GeometryInstance : GeometryObject

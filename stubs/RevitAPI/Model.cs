@@ -91,10 +91,11 @@ namespace Autodesk.Revit.DB
 
     public class WallType : ElementType
     {
-        internal WallType(string name, double width)
+        // 无厚度的墙类型（如幕墙）没有宽度参数
+        internal WallType(string name, double? width)
         {
             Name = name; Category = Category.Get(BuiltInCategory.OST_Walls);
-            AddParameter(BuiltInParameter.WALL_ATTR_WIDTH_PARAM, "宽度", width);
+            if (width != null) AddParameter(BuiltInParameter.WALL_ATTR_WIDTH_PARAM, "宽度", width.Value);
         }
     }
 
@@ -204,6 +205,7 @@ namespace Autodesk.Revit.DB
         }
         public override string Name { get { return Symbol?.Name ?? base.Name; } }
         public GeometryElement GetOriginalGeometry(Options options) { return get_Geometry(options); }
+        public Transform GetTransform() { return new Transform(); }
 
         internal StructuralType StructuralType
         {
@@ -291,7 +293,7 @@ namespace Autodesk.Revit.DB
         {
             Curve c = ((LocationCurve)Location).Curve;
             XYZ p0 = c.GetEndPoint(0), p1 = c.GetEndPoint(1), d = new XYZ(p1.X - p0.X, p1.Y - p0.Y, 0);
-            double w = WallType?.get_Parameter(BuiltInParameter.WALL_ATTR_WIDTH_PARAM).AsDouble() ?? 0;
+            double w = WallType?.get_Parameter(BuiltInParameter.WALL_ATTR_WIDTH_PARAM)?.AsDouble() ?? 0;
             XYZ mid = new XYZ((p0.X + p1.X) / 2, (p0.Y + p1.Y) / 2, Bottom);
             return Solid.Extrude(Rect(mid, d, new XYZ(-d.Y, d.X, 0), d.GetLength(), w), Up, Top - Bottom, Id);
         }

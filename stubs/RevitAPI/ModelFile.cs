@@ -7,7 +7,7 @@
 //       类别：beam column foundation detail generic columntag beamtag walltag floortag cloudtag
 //       参数值为数时按 mm 读（如 B=300 H=600），否则为文字；梁、柱取 B（宽）、H（高），基础取 B、L（缺省同 B）、H（厚）；
 //       detail、generic 的参数是各实例参数的初值（如 B、B1…H5，a、b、A、B、注释内容）
-//   walltype <名称> <厚度>
+//   walltype <名称> [厚度]                    无厚度的（如幕墙）没有宽度参数
 //   floortype <名称> <厚度>
 //   beam <类型名> <参照标高> <x1> <y1> <x2> <y2> [起点偏移 终点偏移]        定位线在梁顶
 //   column <类型名> <底部标高> <顶部标高> <x> <y> [底部偏移 顶部偏移]
@@ -85,7 +85,7 @@ namespace Autodesk.Revit.DB
                         doc.AddElement(s);
                         break;
                     }
-                case "walltype": doc.AddElement(new WallType(f[1], Mm(f[2]))); break;
+                case "walltype": doc.AddElement(new WallType(f[1], f.Length > 2 ? Mm(f[2]) : (double?)null)); break;
                 case "floortype": doc.AddElement(new FloorType(f[1], Mm(f[2]))); break;
                 case "beam":
                     {

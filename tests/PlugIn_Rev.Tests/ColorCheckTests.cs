@@ -212,6 +212,14 @@ floor 楼板-120 2F 0 0 6000 6000
         }
 
         [Fact]
+        public void CheckSquareBeamsizeByColor_ViewWithoutTextKeepsItsFilters()
+        {
+            TestModel m = new TestModel("beam KL-300x600 2F 0 0 6000 0\n");
+            new PlugInMethod().CheckSquareBeamsizeByColor_Rev(m.Doc, m.App.Application);
+            Assert.Equal(new[] { "梁截面检查 - 300x600" }, Names(m));
+        }
+
+        [Fact]
         public void CheckSquareBeamsizeByColor_FilterPerSizeAndColouredTextNotes()
         {
             TestModel m = new TestModel(@"symbol beam 混凝土-矩形梁 KL-300x1000 B=300 H=1000

@@ -48,5 +48,19 @@ namespace PlugIn_Rev.Tests
             Assert.Contains("生成视图失败", console.ToString());
             Assert.Empty(new FilteredElementCollector(doc).OfClass(typeof(View3D)).ToElements());
         }
+
+        [Fact]
+        public void Show3DViewOfOneFloorview_WithoutA3DViewTypeSaysSoAndKeepsThePlan()
+        {
+            string message;
+            Document doc;
+            StringWriter console = new StringWriter();
+            System.Console.SetOut(console);
+            RevitHost.Program.Run(Write(TestModel.Base.Replace("viewtype 三维视图", "")), "Show3DViewOfOneFloorview", out message, out doc);
+
+            Assert.Contains("生成视图失败", console.ToString());
+            Assert.Equal("结构平面-2F", doc.ActiveView.Name);
+            Assert.Empty(new FilteredElementCollector(doc).OfClass(typeof(View3D)).ToElements());
+        }
     }
 }

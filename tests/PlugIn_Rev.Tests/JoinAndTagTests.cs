@@ -215,6 +215,22 @@ floor 楼板-120 2F 3000 0 6000 3000
         }
 
         [Fact]
+        public void TagWallAndBeamSection_WallWithoutWidthCrossingIsNoObstacle()
+        {
+            // 无宽度参数的墙（如幕墙）穿过墙与梁的包围盒
+            TestModel m = new TestModel(TagTypes + @"walltype 幕墙
+wall 剪力墙-200 1F 2F 0 -3000 6000 -3000
+wall 幕墙 1F 2F 3000 -4000 3000 -2000
+beam KL-300x600 2F 0 -2500 6000 -2500
+");
+            PlugInMethod f = new PlugInMethod();
+            f.TagBeamSection_Rev(m.Doc, m.Doc.ActiveView, TagType(m, "S_梁截面标记"), false, new List<IndependentTag>());
+            f.TagWallSection_Rev(m.Doc, m.Doc.ActiveView, TagType(m, "S_墙标记"), false, new List<IndependentTag>());
+
+            Assert.Equal(new[] { "S_梁截面标记", "S_墙标记", "S_墙标记" }, m.All<IndependentTag>().Select(t => t.Name));
+        }
+
+        [Fact]
         public void TagFloorSection_UseCommonWithASingleFloorTagsItAndReturnsNoType()
         {
             TestModel m = new TestModel(TagTypes + "floor 楼板-120 2F 0 0 6000 3000\n");

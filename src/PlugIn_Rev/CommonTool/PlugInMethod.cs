@@ -133,6 +133,8 @@ namespace PlugIn_Rev
                     doc.ActiveView.SetFilterOverrides(thesizefilter.Id, filtersetting);
                     doc.ActiveView.SetFilterVisibility(thesizefilter.Id, true);
                 }
+                //视图中没有文字：保留过滤器，无文字可改色
+                if (textlist.Count == 0) { newtransaction.Commit(); return; }
                 List<TextNoteType> truethecolorTNT = new List<TextNoteType>();
                 Element thetextstyle = doc.GetElement((textlist[0] as TextElement).GetTypeId());
                 foreach (String name in beamsizelist)

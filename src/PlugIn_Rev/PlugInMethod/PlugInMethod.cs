@@ -154,7 +154,9 @@ namespace PlugIn_Rev
                                 continue;
                             }
                             XYZ arctan2_dir0 = (PlugInCommonTool.LetPointForm3Dto2D(ele_Beam_Line.GetEndPoint(1)) - PlugInCommonTool.LetPointForm3Dto2D(ele_Beam_Line.GetEndPoint(0))).Normalize();
-                            XYZ arctan2_dir1 = ((dim_Grids.First()).Curve as Line).Direction;
+                            Line firstGridLine = dim_Grids.Select(g => g.Curve as Line).FirstOrDefault(l => l != null);//取第一条直线轴网（弧形轴网没有方向）
+                            if (firstGridLine == null) break;
+                            XYZ arctan2_dir1 = firstGridLine.Direction;
                             if (arctan2_dir0.IsAlmostEqualTo(arctan2_dir1) || arctan2_dir0.IsAlmostEqualTo(-arctan2_dir1))
                             {
                                 beamInDim.Add(ele_Beam);

@@ -174,7 +174,11 @@ namespace PlugIn_Rev
                 win.Top = (rect.Top + rect.Bottom) / 2 - win.Height / 1.4;
                 win.ShowDialog();
                 if (win.flag == 0)                
+                {
+                    form.Close();
+                    form.Dispose();
                     break;
+                }
                 t.Start();
                 FamilyInstance fi = doc.Create.NewFamilyInstance(Autodesk.Revit.DB.Line.CreateBound(revitpoint0, revitpoint1), fs, doc.ActiveView);
                 fi.GetParameters("注释内容").First().Set(win.textBox.Text);
@@ -219,7 +223,7 @@ namespace PlugIn_Rev
                 {
                     twin.Close();
                     twin.Dispose();
-                    t.Commit();
+                    t.RollBack();//本次新建的修订没有云线，不保留
                     break;
                 }
                 win.Left = (rect.Left + rect.Right) / 2 - win.Width / 1.8;
@@ -229,7 +233,10 @@ namespace PlugIn_Rev
                 twin.ProSet(100, true, "请输入注释内容......");
                 win.ShowDialog();
                 if (win.flag == 0)
+                {
+                    t.RollBack();//取消输入：撤销本次的修订与云线
                     break;
+                }
                 cloud.GetParameters("修订").First().Set("");
                 cloud.get_Parameter(BuiltInParameter.REVISION_CLOUD_REVISION_DESC).Set(win.textBox.Text);
                 tag = IndependentTag.Create(doc, doc.ActiveView.Id, new Reference(cloud), true, TagMode.TM_ADDBY_CATEGORY,

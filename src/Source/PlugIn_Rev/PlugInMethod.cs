@@ -33,7 +33,7 @@ namespace PlugIn_Rev
                     continue;
                 Parameter parameter = elem.get_Parameter(BuiltInParameter.FLOOR_HEIGHTABOVELEVEL_PARAM);
                 double temp = parameter.AsDouble();
-                if (!floor_offset.Contains(temp))
+                if (!floor_offset.Exists(o => Math.Abs(o - temp) < 0.001))//与过滤规则的容差一致
                     floor_offset.Add(temp);
             }
             floor_offset.Sort((a, b) =>

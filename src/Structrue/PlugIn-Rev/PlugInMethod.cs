@@ -566,9 +566,11 @@ namespace PlugIn_Rev
                     transaction.Commit();
                     #endregion
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
                     transaction.RollBack();
+                    TaskDialog.Show("提示", "生成视图失败：" + ex.Message);
+                    return;
                 }
             }
 

@@ -71,6 +71,7 @@ namespace PlugIn_Rev
                     }
                     foreach (var wall in wallList)
                     {
+                        if ((wall as Wall).WallType.get_Parameter(BuiltInParameter.WALL_ATTR_WIDTH_PARAM) == null) continue;//无厚度的墙（如幕墙）不剖
                         Curve c = (wall.Location as LocationCurve).Curve;
                         var verList = c.Tessellate();
                         for (int i = 0; i < verList.Count - 1; i++)
@@ -93,6 +94,8 @@ namespace PlugIn_Rev
                     //判断剖切梁的位置，并绘制轮廓
                     foreach (var cutelement in cutBeamList)
                     {
+                        P1 = lineFence.GetEndPoint(0);//每个构件都从拾取的两点开始（下面会按构件改写）
+                        P2 = lineFence.GetEndPoint(1);
                         #region 判断位置并做偏移
                         XYZ s = PlugInCommonTool.LetPointForm3Dto2D((cutelement.Location as LocationCurve).Curve.GetEndPoint(0));
                         XYZ e = PlugInCommonTool.LetPointForm3Dto2D((cutelement.Location as LocationCurve).Curve.GetEndPoint(1));
@@ -130,7 +133,7 @@ namespace PlugIn_Rev
                                 zOffset = lEle + lOffset + sOffset;
                             else
                             {
-                                zOffset = lEle + lOffset + (sOffset - eOffset) * (1 - pY.DistanceTo(s) / e.DistanceTo(s));
+                                zOffset = lEle + lOffset + eOffset + (sOffset - eOffset) * (1 - pY.DistanceTo(s) / e.DistanceTo(s));
                                 double k = (sOffset - eOffset) / e.DistanceTo(s);//梁的坡度
                                 height = Math.Sqrt(height * k * height * k + height * height);//梁的斜高
                             }
@@ -394,7 +397,7 @@ namespace PlugIn_Rev
                                 XYZ floorPoint_Left = f.GetVerticalProjectionPoint(floorStartPoint, FloorFace.Top);
                                 XYZ floorPoint_Right = f.GetVerticalProjectionPoint(CenterPoint + vecCut0 * width / 2 + floormovedir, FloorFace.Top);
                                 double length = 1.05 * width;
-                                double deltaZ = (floorPoint_Right.Z - floorPoint_Left.Z) * length / floorPoint_Right.DistanceTo(floorPoint_Left);
+                                double deltaZ = floorPoint_Left == null ? 0 : (floorPoint_Right.Z - floorPoint_Left.Z) * length / floorPoint_Right.DistanceTo(floorPoint_Left);//拾取点不在板上时按平板
 
                                 double thickness = f.FloorType.get_Parameter(BuiltInParameter.FLOOR_ATTR_THICKNESS_PARAM).AsDouble();
                                 double k = deltaZ / CenterPoint.DistanceTo(floorStartPoint);//楼板的坡度
@@ -416,7 +419,7 @@ namespace PlugIn_Rev
                                 XYZ floorPoint_Left = f.GetVerticalProjectionPoint(floorStartPoint, FloorFace.Top);
                                 XYZ floorPoint_Right = f.GetVerticalProjectionPoint(CenterPoint - vecCut0 * width / 2 + floormovedir, FloorFace.Top);
                                 double length = 1.05 * width;
-                                double deltaZ = (floorPoint_Right.Z - floorPoint_Left.Z) * length / floorPoint_Right.DistanceTo(floorPoint_Left);
+                                double deltaZ = floorPoint_Left == null ? 0 : (floorPoint_Right.Z - floorPoint_Left.Z) * length / floorPoint_Right.DistanceTo(floorPoint_Left);//拾取点不在板上时按平板
 
                                 double thickness = f.FloorType.get_Parameter(BuiltInParameter.FLOOR_ATTR_THICKNESS_PARAM).AsDouble();
                                 double k = deltaZ / CenterPoint.DistanceTo(floorStartPoint);//楼板的坡度
@@ -499,8 +502,11 @@ namespace PlugIn_Rev
 
                             loopList.Add(loop);
 
-                            if (loopList.Count == 4)
+                            if (loop.Count() == 4)
+                            {
+                                trans.RollBack();
                                 TaskDialog.Show("提示", "某根剖切梁没有与之相连接的楼板");
+                            }
                             else
                             {
                                 // 创建填充区域

@@ -49,7 +49,7 @@ namespace PlugIn_Rev
                 XYZ minpt = null;
                 GeometryElement geo = col.get_Geometry(op);
 
-                Autodesk.Revit.DB.Transform transform = null;
+                Autodesk.Revit.DB.Transform transform = (col as FamilyInstance).GetTransform();//被连接或剪切的柱没有 GeometryInstance，取实例自身的变换
                 foreach (GeometryObject geobj in geo)
                     if (geobj is GeometryInstance)
                         transform = (geobj as GeometryInstance).Transform;

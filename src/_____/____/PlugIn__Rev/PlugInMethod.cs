@@ -178,7 +178,7 @@ namespace PlugIn_Rev
 
                         Wall wall = item as Wall;
 
-                        if ((wall.Location as LocationCurve).Curve is Arc) continue;
+                        if ((wall.Location as LocationCurve).Curve is Arc || wall.WallType.get_Parameter(BuiltInParameter.WALL_ATTR_WIDTH_PARAM) == null) continue;
 
                         double width = wall.WallType.get_Parameter(BuiltInParameter.WALL_ATTR_WIDTH_PARAM).AsDouble() / 2;
 
@@ -202,7 +202,7 @@ namespace PlugIn_Rev
 
                         var tline = Line.CreateBound(location + new XYZ(0, 0.8858267716535433 * doc.ActiveView.Scale / 100, 0), location + new XYZ(3.1988188976377954 * doc.ActiveView.Scale / 100, 0.8858267716535433 * doc.ActiveView.Scale / 100, 0));
 
-                        var width = tag.TagText.Count() * 120 / 2 * doc.ActiveView.Scale / 100;
+                        var width = tag.TagText.Count() * 120 / 2;
 
                         var backline = Line.CreateBound(location + new XYZ((555 + width) / 304.8 * doc.ActiveView.Scale / 100, 1.8208661417322833 * doc.ActiveView.Scale / 100, 0), location + new XYZ((555 - width) / 304.8 * doc.ActiveView.Scale / 100, 1.8208661417322833 * doc.ActiveView.Scale / 100, 0));
 
@@ -506,7 +506,7 @@ namespace PlugIn_Rev
 
                         }
 
-                        if (samecols[i][0].Name != samecols[i][1].Name)
+                        if (defaultpoint != null && samecols[i][0].Name != samecols[i][1].Name)
 
                         {
 
