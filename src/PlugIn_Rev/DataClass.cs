@@ -1,4 +1,4 @@
-// 小数据类：子规程绑定项 ZGCData、测试窗口数据 AAAData，以及 CalculateForSlab/CalculateForBeam（CmdAMesh.cs 以 using static 引用）
+// 小数据类：子规程绑定项 ZGCData、测试窗口数据 BindingTestData，以及 CalculateForSlab/CalculateForBeam（SelectionFilters.cs 以 using static 引用）
 using System.ComponentModel;
 
 namespace PlugIn_Rev
@@ -22,26 +22,25 @@ namespace PlugIn_Rev
         }
     }
 
-    //楼板、梁计算（网格计算代码已删去，只留类名）
+    //楼板、梁计算
     public static class CalculateForSlab { }
     public static class CalculateForBeam { }
 }
 
-//十个文件 using 它，其中的类型都没有用到
 namespace ProjectPub_Rev { }
 
 namespace PlugIn_Rev.PlugInWindows
 {
-    //绑定测试窗口 asasdsasdasdasd 的数据
-    public class AAAData : INotifyPropertyChanged
+    //绑定测试窗口 BindingTestWindow 的数据
+    public class BindingTestData : INotifyPropertyChanged
     {
-        private string aaa;
+        private string text;
         public event PropertyChangedEventHandler PropertyChanged;
 
-        public string AAA
+        public string Text
         {
-            get { return aaa; }
-            set { aaa = value; PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("AAA")); }
+            get { return text; }
+            set { text = value; PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("Text")); }
         }
     }
 }

@@ -39,10 +39,10 @@ namespace PlugIn_Rev
             FillPatternElement solidfill = collectors.First(f => (f as FillPatternElement).GetFillPattern().IsSolidFill) as FillPatternElement;
             foreach (Element ele in beamFamilylist)
             {
-                FamilyInstance efb = ele as FamilyInstance;
-                if (efb.Symbol.Family.Name.Contains("矩形") && efb.Symbol.Family.Name.Contains("梁"))
+                FamilyInstance beam = ele as FamilyInstance;
+                if (beam.Symbol.Family.Name.Contains("矩形") && beam.Symbol.Family.Name.Contains("梁"))
                 {
-                    String str = (efb.Symbol.Name.Replace("*","x").Replace("X","x").Replace("x ","x").Replace(" x","x"));
+                    String str = (beam.Symbol.Name.Replace("*","x").Replace("X","x").Replace("x ","x").Replace(" x","x"));
                     str = PlugInCommonTool.GetBeamSizeFromSymbolname(str);
                     if (!beamsizelist.Contains(str)) { beamsizelist.Add(str); }
                 }
@@ -51,8 +51,8 @@ namespace PlugIn_Rev
             for(int i = 0; i < beamsizelist.Count; i++)
             {
                 string  temp = null;
-                string[] O = beamsizelist[i].Split('x');
-                if (O[1].Length == 4)
+                string[] wh = beamsizelist[i].Split('x');
+                if (wh[1].Length == 4)
                 {
                     temp = beamsizelist[order];
                     beamsizelist[order] = beamsizelist[i];
@@ -136,7 +136,7 @@ namespace PlugIn_Rev
                 //视图中没有文字：保留过滤器，无文字可改色
                 if (textlist.Count == 0) { newtransaction.Commit(); return; }
                 List<TextNoteType> truethecolorTNT = new List<TextNoteType>();
-                Element thetextstyle = doc.GetElement((textlist[0] as TextElement).GetTypeId());
+                Element thetextstyle = doc.GetElement(textlist[0].GetTypeId());
                 foreach (String name in beamsizelist)
                 {
                     int sign = 0;
@@ -191,11 +191,11 @@ namespace PlugIn_Rev
                 for (int i=0;i < truethecolorTNT.Count; i++)
                 {
                     if (truethecolorTNT[i] == null) continue;
-                    Parameter filtercolormu = truethecolorTNT[i].get_Parameter(BuiltInParameter.LINE_COLOR);
+                    Parameter textcolor = truethecolorTNT[i].get_Parameter(BuiltInParameter.LINE_COLOR);
                     int txtcolor = (colorgroup[i + 1].Blue * 256 + colorgroup[i + 1].Green) * 256 + colorgroup[i + 1].Red;
-                    filtercolormu.Set(txtcolor);
-                    Parameter isbackgroundfill = truethecolorTNT[i].get_Parameter(BuiltInParameter.TEXT_BACKGROUND);
-                    isbackgroundfill.Set(1);
+                    textcolor.Set(txtcolor);
+                    Parameter textbackground = truethecolorTNT[i].get_Parameter(BuiltInParameter.TEXT_BACKGROUND);
+                    textbackground.Set(1);
                     Parameter fontsize = truethecolorTNT[i].get_Parameter(BuiltInParameter.TEXT_SIZE);
                     fontsize.Set(thefontsizeofSTorTxtN);
                     Parameter fixwide = truethecolorTNT[i].get_Parameter(BuiltInParameter.TEXT_WIDTH_SCALE);
@@ -211,23 +211,23 @@ namespace PlugIn_Rev
     namespace PlugInWindows
     {
         /// <summary>
-        /// asasdsasdasdasd.xaml 的交互逻辑
+        /// BindingTestWindow.xaml 的交互逻辑
         /// </summary>
-        public partial class asasdsasdasdasd : Window
+        public partial class BindingTestWindow : Window
         {
-            AAAData aaaa = new AAAData();
+            BindingTestData data = new BindingTestData();
 
-            public asasdsasdasdasd()
+            public BindingTestWindow()
             {
                 InitializeComponent();
             }
 
             private void Grid_Loaded(object sender, RoutedEventArgs e)
             {
-                aaaa = new AAAData();
-                aaaa.AAA = "DJAJA";
-                this.DataContext = aaaa;
-                ccc.Children.Clear();
+                data = new BindingTestData();
+                data.Text = "DJAJA";
+                this.DataContext = data;
+                canvas.Children.Clear();
                 System.Windows.Shapes.Line l = new System.Windows.Shapes.Line();
                 l.Stroke = System.Windows.Media.Brushes.Black;
                 l.StrokeThickness = 3;
@@ -237,14 +237,14 @@ namespace PlugIn_Rev
                 l.Y1 = 0;
                 l.X2 = 1160 - 1150;
                 l.Y2 = 0 + 30;
-                ccc.Children.Add(l);
+                canvas.Children.Add(l);
             }
 
             private void button_Click(object sender, RoutedEventArgs e)
             {
                 button.Content = "以改变";
-                MessageBox.Show(aaaa.AAA);
-                aaaa.AAA = "2222";
+                MessageBox.Show(data.Text);
+                data.Text = "2222";
             }
         }
     }
