@@ -589,7 +589,7 @@ namespace PlugIn_Rev
                 projectName = doc.Title;
 
             //创建文件夹
-            PlugInCommonTool.CreatFile(filePath + @"\" + projectName + @"[ProData]");
+            PlugInCommonTool.CreateFolder(filePath + @"\" + projectName + @"[ProData]");
 
             //创建文件流
             FileStream fs = File.Create(filePath + @"\" + projectName + @"[ProData]" + @"\" + @"PlugIn005001.dat");

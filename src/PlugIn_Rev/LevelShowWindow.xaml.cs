@@ -249,7 +249,7 @@ namespace PlugIn_Rev
                 fileName = doc.Title;
             }
 
-            PlugInCommonTool.CreatFile(fileDir + "\\" + fileName + "[ProData]");
+            PlugInCommonTool.CreateFolder(fileDir + "\\" + fileName + "[ProData]");
             FileStream fs = File.Create(fileDir + "\\" + fileName + "[ProData]" + @"\PlugIn001001.dat");
             StreamWriter sw = new StreamWriter(fs, Encoding.Default);
 

@@ -181,7 +181,7 @@ namespace PlugIn_Rev
         }
 
         //实体顶面（没有则底面）的直线边，即构件的平面轮廓；没有则为空列表
-        public static List<Edge> GetLineEdgeFromTopOrButtonFace(Solid s)
+        public static List<Edge> GetLineEdgeFromTopOrBottomFace(Solid s)
         {
             Face top = null, bottom = null;
             foreach (Face f in s.Faces)
@@ -297,7 +297,7 @@ namespace PlugIn_Rev
 
         #region 其他
         //创建文件夹（已有则不动）
-        public static void CreatFile(string folder)
+        public static void CreateFolder(string folder)
         {
             if (!Directory.Exists(folder)) Directory.CreateDirectory(folder);
         }

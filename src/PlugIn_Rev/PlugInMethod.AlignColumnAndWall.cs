@@ -19,14 +19,13 @@ namespace PlugIn_Rev
 
 
 
-        public void AlignColumToLine_Rev(Document doc, List<Element> selectedselectedcolList, Line alignline)
+        public void AlignColumToLine_Rev(Document doc, List<Element> selectedcolList, Line alignline)
         {
-            List<string> procrssList = new List<string>();
             Options op = new Options();
             op.ComputeReferences = false;
             op.View = doc.ActiveView;
 
-            foreach (Element col in selectedselectedcolList)
+            foreach (Element col in selectedcolList)
             {
                 Location loc = col.Location;
                 if (loc is LocationCurve)
@@ -60,12 +59,12 @@ namespace PlugIn_Rev
                 foreach (GeometryObject geobj in geo)
                 {
 
-                    if (geobj is Solid o)
+                    if (geobj is Solid solid)
                     {
-                        if (o == null) continue;
-                        if (o.Volume <= 0) continue;
+                        if (solid == null) continue;
+                        if (solid.Volume <= 0) continue;
                         flag = 1;
-                        foreach (Face face in o.Faces)
+                        foreach (Face face in solid.Faces)
                         {
                             XYZ normal = face.ComputeNormal(new UV()).Normalize();
 
@@ -106,11 +105,11 @@ namespace PlugIn_Rev
                             GeometryElement geo2 = gi.GetInstanceGeometry();
                             foreach (GeometryObject geobj2 in geo2)
                             {
-                                if (geobj2 is Solid o)
+                                if (geobj2 is Solid solid)
                                 {
-                                    if (o == null) continue;
-                                    if (o.Volume <= 0) continue;
-                                    foreach (Face face in o.Faces)
+                                    if (solid == null) continue;
+                                    if (solid.Volume <= 0) continue;
+                                    foreach (Face face in solid.Faces)
                                     {
                                         XYZ normal = face.ComputeNormal(new UV()).Normalize();
 
@@ -158,7 +157,6 @@ namespace PlugIn_Rev
 
         public void AlignWallToLine_Rev(Document doc, List<Element> selectedwallList, Line alignline)
         {
-            List<string> procrssList = new List<string>();
             Options op = new Options();
             op.ComputeReferences = true;
             op.View = doc.ActiveView;
@@ -180,11 +178,11 @@ namespace PlugIn_Rev
                 {
 
 
-                    if (geobj is Solid o)
+                    if (geobj is Solid solid)
                     {
-                        if (o == null) continue;
-                        if (o.Volume <= 0) continue;
-                        foreach (Face face in o.Faces)
+                        if (solid == null) continue;
+                        if (solid.Volume <= 0) continue;
+                        foreach (Face face in solid.Faces)
                         {
                             if (!(face is Autodesk.Revit.DB.PlanarFace))
                                 continue;

@@ -25,30 +25,30 @@ namespace PlugIn_Rev
             List<Element> beamListInView = new List<Element>();
             List<Element> gridListInView = new List<Element>();
 
-            FilteredElementCollector fileSearch0 = new FilteredElementCollector(doc, view.Id);
-            beamListInView = fileSearch0
+            FilteredElementCollector collector = new FilteredElementCollector(doc, view.Id);
+            beamListInView = collector
                 .OfCategory(BuiltInCategory.OST_StructuralFraming)
                 .OfClass(typeof(FamilyInstance))
                 .ToList<Element>();
 
-            fileSearch0 = new FilteredElementCollector(doc, view.Id);
-            gridListInView = fileSearch0
+            collector = new FilteredElementCollector(doc, view.Id);
+            gridListInView = collector
                 .OfClass(typeof(Grid))
                 .ToList<Element>();
 
-            fileSearch0 = new FilteredElementCollector(doc, view.Id);
-            fileSearch0.OfClass(typeof(Dimension));
+            collector = new FilteredElementCollector(doc, view.Id);
+            collector.OfClass(typeof(Dimension));
 
             // 依次筛选横梁和柱子都能标注到或标注不到的
-            List<int> bim = new List<int>();
-            List<int> colmn = new List<int>();
+            List<int> locatedBeamIds = new List<int>();
+            List<int> unlocatedBeamIds = new List<int>();
 
             foreach (Element item in beamListInView)
             {
-                colmn.Add(item.Id.IntegerValue);
+                unlocatedBeamIds.Add(item.Id.IntegerValue);
             }
 
-            foreach (Element item0 in fileSearch0)
+            foreach (Element item0 in collector)
             {
                 Dimension dim = item0 as Dimension;
 
@@ -80,9 +80,9 @@ namespace PlugIn_Rev
                     {
                         foreach (Element item in dim_Beams)
                         {
-                            if (!bim.Contains(item.Id.IntegerValue))
-                                bim.Add(item.Id.IntegerValue);
-                            colmn.Remove(item.Id.IntegerValue);
+                            if (!locatedBeamIds.Contains(item.Id.IntegerValue))
+                                locatedBeamIds.Add(item.Id.IntegerValue);
+                            unlocatedBeamIds.Remove(item.Id.IntegerValue);
                         }
                     }
                 }
@@ -129,8 +129,8 @@ namespace PlugIn_Rev
                     }
 
                     List<XYZ> tp2Max = PlugInCommonTool.GetFarestTwoPoint(tP);
-                    XYZ nors = (tp2Max[1] - tp2Max[0]).Normalize();
-                    curveAsLine = Line.CreateBound(tp2Max[1] + 0.001 * nors, tp2Max[0] - 0.001 * nors);
+                    XYZ extendDir = (tp2Max[1] - tp2Max[0]).Normalize();
+                    curveAsLine = Line.CreateBound(tp2Max[1] + 0.001 * extendDir, tp2Max[0] - 0.001 * extendDir);
 
                     // 既不交grid也不交梁的话就直接跳过
                     if (dim_Grid_Flag == 0 && dim_Beam_Flag == 0)
@@ -144,7 +144,7 @@ namespace PlugIn_Rev
                     // 只交梁不交grid的话，则需要确定该梁不与grid相碰即可，不需要考虑grid是直的还是斜的，有效尺寸标注特征是第一个点是端点
                     else if (dim_Grid_Flag == 1 && dim_Beam_Flag == 0)
                     {
-                        XYZ bp0 = (curveAsLine as Line).GetEndPoint(1);
+                        XYZ bp0 = curveAsLine.GetEndPoint(1);
                         List<Element> beamInDim = new List<Element>();
                         foreach (Element ele_Beam in beamListInView)
                         {
@@ -153,11 +153,11 @@ namespace PlugIn_Rev
                             {
                                 continue;
                             }
-                            XYZ arctan2_dir0 = (PlugInCommonTool.LetPointForm3Dto2D(ele_Beam_Line.GetEndPoint(1)) - PlugInCommonTool.LetPointForm3Dto2D(ele_Beam_Line.GetEndPoint(0))).Normalize();
+                            XYZ beamDir = (PlugInCommonTool.LetPointForm3Dto2D(ele_Beam_Line.GetEndPoint(1)) - PlugInCommonTool.LetPointForm3Dto2D(ele_Beam_Line.GetEndPoint(0))).Normalize();
                             Line firstGridLine = dim_Grids.Select(g => g.Curve as Line).FirstOrDefault(l => l != null);//取第一条直线轴网（弧形轴网没有方向）
                             if (firstGridLine == null) break;
-                            XYZ arctan2_dir1 = firstGridLine.Direction;
-                            if (arctan2_dir0.IsAlmostEqualTo(arctan2_dir1) || arctan2_dir0.IsAlmostEqualTo(-arctan2_dir1))
+                            XYZ gridDir = firstGridLine.Direction;
+                            if (beamDir.IsAlmostEqualTo(gridDir) || beamDir.IsAlmostEqualTo(-gridDir))
                             {
                                 beamInDim.Add(ele_Beam);
                             }
@@ -174,9 +174,9 @@ namespace PlugIn_Rev
                                 }
                                 if (PlugInCommonTool.IsTwoLineAtSame2DLine(grid_Line, ele_Beam_Line))
                                 {
-                                    if (!bim.Contains(ele_Beam.Id.IntegerValue))
-                                        bim.Add(ele_Beam.Id.IntegerValue);
-                                    colmn.Remove(ele_Beam.Id.IntegerValue);
+                                    if (!locatedBeamIds.Contains(ele_Beam.Id.IntegerValue))
+                                        locatedBeamIds.Add(ele_Beam.Id.IntegerValue);
+                                    unlocatedBeamIds.Remove(ele_Beam.Id.IntegerValue);
                                     break;
                                 }
                                 else
@@ -223,9 +223,9 @@ namespace PlugIn_Rev
                                     Line forCheckLine1 = edgeListForDim[1].AsCurve() as Line;
                                     if (PlugInCommonTool.IsTwoLineAtSame2DLine(grid_Line, forCheckLine0) || PlugInCommonTool.IsTwoLineAtSame2DLine(grid_Line, forCheckLine1))
                                     {
-                                        if (!bim.Contains(ele_Beam.Id.IntegerValue))
-                                            bim.Add(ele_Beam.Id.IntegerValue);
-                                        colmn.Remove(ele_Beam.Id.IntegerValue);
+                                        if (!locatedBeamIds.Contains(ele_Beam.Id.IntegerValue))
+                                            locatedBeamIds.Add(ele_Beam.Id.IntegerValue);
+                                        unlocatedBeamIds.Remove(ele_Beam.Id.IntegerValue);
                                         break;
                                     }
                                 }
@@ -260,9 +260,9 @@ namespace PlugIn_Rev
                                     isonLineFlag = 1;
                                     foreach (Element item in dim_Beams)
                                     {
-                                        if (!bim.Contains(item.Id.IntegerValue))
-                                            bim.Add(item.Id.IntegerValue);
-                                        colmn.Remove(item.Id.IntegerValue);
+                                        if (!locatedBeamIds.Contains(item.Id.IntegerValue))
+                                            locatedBeamIds.Add(item.Id.IntegerValue);
+                                        unlocatedBeamIds.Remove(item.Id.IntegerValue);
                                     }
                                     break;
                                 }
@@ -279,9 +279,9 @@ namespace PlugIn_Rev
                                         isonLineFlag = 1;
                                         foreach (Element ele_beam in dim_Beams)
                                         {
-                                            if (!bim.Contains(ele_beam.Id.IntegerValue))
-                                                bim.Add(ele_beam.Id.IntegerValue);
-                                            colmn.Remove(ele_beam.Id.IntegerValue);
+                                            if (!locatedBeamIds.Contains(ele_beam.Id.IntegerValue))
+                                                locatedBeamIds.Add(ele_beam.Id.IntegerValue);
+                                            unlocatedBeamIds.Remove(ele_beam.Id.IntegerValue);
                                         }
                                         break;
                                     }
@@ -301,9 +301,9 @@ namespace PlugIn_Rev
                     {
                         foreach (Element ele_Beam in dim_Beams)
                         {
-                            if (!bim.Contains(ele_Beam.Id.IntegerValue))
-                                bim.Add(ele_Beam.Id.IntegerValue);
-                            colmn.Remove(ele_Beam.Id.IntegerValue);
+                            if (!locatedBeamIds.Contains(ele_Beam.Id.IntegerValue))
+                                locatedBeamIds.Add(ele_Beam.Id.IntegerValue);
+                            unlocatedBeamIds.Remove(ele_Beam.Id.IntegerValue);
                         }
                         List<Element> beamInDim = new List<Element>();
                         foreach (Element ele_Beam in beamListInView)
@@ -331,9 +331,9 @@ namespace PlugIn_Rev
                                 }
                                 if (PlugInCommonTool.IsTwoLineAtSame2DLine(grid_Line, ele_Beam_Line))
                                 {
-                                    if (!bim.Contains(ele_Beam.Id.IntegerValue))
-                                        bim.Add(ele_Beam.Id.IntegerValue);
-                                    colmn.Remove(ele_Beam.Id.IntegerValue);
+                                    if (!locatedBeamIds.Contains(ele_Beam.Id.IntegerValue))
+                                        locatedBeamIds.Add(ele_Beam.Id.IntegerValue);
+                                    unlocatedBeamIds.Remove(ele_Beam.Id.IntegerValue);
                                     break;
                                 }
                                 else
@@ -380,9 +380,9 @@ namespace PlugIn_Rev
                                     Line forCheckLine1 = edgeListForDim[1].AsCurve() as Line;
                                     if (PlugInCommonTool.IsTwoLineAtSame2DLine(grid_Line, forCheckLine0) || PlugInCommonTool.IsTwoLineAtSame2DLine(grid_Line, forCheckLine1))
                                     {
-                                        if (!bim.Contains(ele_Beam.Id.IntegerValue))
-                                            bim.Add(ele_Beam.Id.IntegerValue);
-                                        colmn.Remove(ele_Beam.Id.IntegerValue);
+                                        if (!locatedBeamIds.Contains(ele_Beam.Id.IntegerValue))
+                                            locatedBeamIds.Add(ele_Beam.Id.IntegerValue);
+                                        unlocatedBeamIds.Remove(ele_Beam.Id.IntegerValue);
                                         break;
                                     }
                                 }
@@ -394,8 +394,8 @@ namespace PlugIn_Rev
             }
 
             List<Element> wall = new List<Element>();
-            fileSearch0 = new FilteredElementCollector(doc, view.Id);
-            wall = fileSearch0
+            collector = new FilteredElementCollector(doc, view.Id);
+            wall = collector
                 .OfClass(typeof(Wall))
                 .ToList<Element>();
             foreach (Element item in wall)
@@ -414,16 +414,16 @@ namespace PlugIn_Rev
                 XYZ wallp1 = PlugInCommonTool.LetPointForm3Dto2D(item_line.GetEndPoint(1));
                 XYZ wallDir = item_line.Direction;
                 List<Edge> edgeListForDim = new List<Edge>();
-                Solid beamAsSolid = null;
+                Solid wallAsSolid = null;
                 GeometryElement geoElement = item.get_Geometry(options);
                 foreach (GeometryObject geoObject in geoElement)
                 {
-                    beamAsSolid = geoObject as Solid;
-                    if (beamAsSolid == null)
+                    wallAsSolid = geoObject as Solid;
+                    if (wallAsSolid == null)
                         continue;
-                    if (beamAsSolid.Volume <= 0)
+                    if (wallAsSolid.Volume <= 0)
                         continue;
-                    edgeListForDim = PlugInCommonTool.GetLineEdgeForDim(wallDir, beamAsSolid);
+                    edgeListForDim = PlugInCommonTool.GetLineEdgeForDim(wallDir, wallAsSolid);
                 }
                 if (edgeListForDim == null)
                     continue;
@@ -433,10 +433,10 @@ namespace PlugIn_Rev
                 Line forCheckLine1 = edgeListForDim[1].AsCurve() as Line;
 
                 BoundingBoxIntersectsFilter bBIFilter = new BoundingBoxIntersectsFilter(new Outline(item.get_BoundingBox(view).Min, item.get_BoundingBox(view).Max));
-                FilteredElementCollector fileSearch1 = new FilteredElementCollector(doc, view.Id);
-                fileSearch1.OfCategory(BuiltInCategory.OST_StructuralFraming).OfClass(typeof(FamilyInstance));
-                fileSearch1.WherePasses(bBIFilter);
-                foreach (Element ele_Beam in fileSearch1)
+                FilteredElementCollector beamCollector = new FilteredElementCollector(doc, view.Id);
+                beamCollector.OfCategory(BuiltInCategory.OST_StructuralFraming).OfClass(typeof(FamilyInstance));
+                beamCollector.WherePasses(bBIFilter);
+                foreach (Element ele_Beam in beamCollector)
                 {
                     if ((ele_Beam.Location as LocationCurve).Curve is Arc)
                         continue;
@@ -486,17 +486,17 @@ namespace PlugIn_Rev
 
                     if (PlugInCommonTool.IsTwoLineAtSame2DLine(forCheckLine0, forCheckLine0_beam0) || PlugInCommonTool.IsTwoLineAtSame2DLine(forCheckLine0, forCheckLine1_beam0) || PlugInCommonTool.IsTwoLineAtSame2DLine(forCheckLine1, forCheckLine0_beam0) || PlugInCommonTool.IsTwoLineAtSame2DLine(forCheckLine1, forCheckLine1_beam0))
                     {
-                        if (!bim.Contains(ele_Beam.Id.IntegerValue))
-                            bim.Add(ele_Beam.Id.IntegerValue);
-                        colmn.Remove(ele_Beam.Id.IntegerValue);
+                        if (!locatedBeamIds.Contains(ele_Beam.Id.IntegerValue))
+                            locatedBeamIds.Add(ele_Beam.Id.IntegerValue);
+                        unlocatedBeamIds.Remove(ele_Beam.Id.IntegerValue);
                     }
                 }
             }
 
             // 结构柱的云线判定（跳过构造柱和梯柱）
             List<Element> struc_column = new List<Element>();
-            fileSearch0 = new FilteredElementCollector(doc, view.Id);
-            struc_column = fileSearch0
+            collector = new FilteredElementCollector(doc, view.Id);
+            struc_column = collector
                 .OfCategory(BuiltInCategory.OST_StructuralColumns)
                 .OfClass(typeof(FamilyInstance))
                 .ToList<Element>();
@@ -518,7 +518,7 @@ namespace PlugIn_Rev
                     if (colAsSolid.Volume <= 0)
                         continue;
                     geoSolidFlag = 1;
-                    edgeListForDim = PlugInCommonTool.GetLineEdgeFromTopOrButtonFace(colAsSolid);
+                    edgeListForDim = PlugInCommonTool.GetLineEdgeFromTopOrBottomFace(colAsSolid);
                 }
 
                 if (geoSolidFlag == 0)
@@ -537,7 +537,7 @@ namespace PlugIn_Rev
                                     continue;
                                 if (colAsSolid.Volume <= 0)
                                     continue;
-                                edgeListForDim = PlugInCommonTool.GetLineEdgeFromTopOrButtonFace(colAsSolid);
+                                edgeListForDim = PlugInCommonTool.GetLineEdgeFromTopOrBottomFace(colAsSolid);
                             }
                         }
                     }
@@ -550,10 +550,10 @@ namespace PlugIn_Rev
                     edgeForCheck.Add(item.AsCurve() as Line);
 
                 BoundingBoxIntersectsFilter bBIFilter = new BoundingBoxIntersectsFilter(new Outline(item0.get_BoundingBox(view).Min, item0.get_BoundingBox(view).Max));
-                FilteredElementCollector fileSearch1 = new FilteredElementCollector(doc, view.Id);
-                fileSearch1.OfCategory(BuiltInCategory.OST_StructuralFraming).OfClass(typeof(FamilyInstance));
-                fileSearch1.WherePasses(bBIFilter);
-                foreach (Element ele_Beam in fileSearch1)
+                FilteredElementCollector beamCollector = new FilteredElementCollector(doc, view.Id);
+                beamCollector.OfCategory(BuiltInCategory.OST_StructuralFraming).OfClass(typeof(FamilyInstance));
+                beamCollector.WherePasses(bBIFilter);
+                foreach (Element ele_Beam in beamCollector)
                 {
                     if ((ele_Beam.Location as LocationCurve).Curve is Arc)
                         continue;
@@ -608,9 +608,9 @@ namespace PlugIn_Rev
                     {
                         if (PlugInCommonTool.IsTwoLineAtSame2DLine(line, forCheckLine0_beam0) || PlugInCommonTool.IsTwoLineAtSame2DLine(line, forCheckLine1_beam0))
                         {
-                            if (!bim.Contains(ele_Beam.Id.IntegerValue))
-                                bim.Add(ele_Beam.Id.IntegerValue);
-                            colmn.Remove(ele_Beam.Id.IntegerValue);
+                            if (!locatedBeamIds.Contains(ele_Beam.Id.IntegerValue))
+                                locatedBeamIds.Add(ele_Beam.Id.IntegerValue);
+                            unlocatedBeamIds.Remove(ele_Beam.Id.IntegerValue);
                             break;
                         }
                     }
@@ -618,10 +618,10 @@ namespace PlugIn_Rev
             }
 
             // 把跟已经筛出来了的梁有交集的也要筛出来
-            for (int i = 0; i < bim.Count; i++)
+            for (int i = 0; i < locatedBeamIds.Count; i++)
             {
                 // 上面筛出来了的按顺序每一个梁
-                Element ele_Beam0 = doc.GetElement(new ElementId(bim[i]));
+                Element ele_Beam0 = doc.GetElement(new ElementId(locatedBeamIds[i]));
 
                 if ((ele_Beam0.Location as LocationCurve).Curve is Arc)
                     continue;
@@ -633,10 +633,10 @@ namespace PlugIn_Rev
                 XYZ expp1 = PlugInCommonTool.LetPointForm3Dto2D(beam_line0.GetEndPoint(1));
                 XYZ expm = (expp0 + expp1) / 2;
                 XYZ line_dir0 = expp1 - expp0;
-                for (int j = colmn.Count - 1; j >= 0; j--)
+                for (int j = unlocatedBeamIds.Count - 1; j >= 0; j--)
                 {
                     // 没有筛出来的按顺序每一个梁
-                    Element ele_Beam1 = doc.GetElement(new ElementId(colmn[j]));
+                    Element ele_Beam1 = doc.GetElement(new ElementId(unlocatedBeamIds[j]));
 
                     if ((ele_Beam1.Location as LocationCurve).Curve is Arc)
                         continue;
@@ -658,14 +658,14 @@ namespace PlugIn_Rev
                     // 如果都通过上面的要求，则做进一步是否在同一条2D直线上的判定
                     if (PlugInCommonTool.IsTwoLineAtSame2DLine(beam_line0, beam_line1))
                     {
-                        if (!bim.Contains(ele_Beam1.Id.IntegerValue))
-                            bim.Add(ele_Beam1.Id.IntegerValue);
-                        colmn.Remove(ele_Beam1.Id.IntegerValue);
+                        if (!locatedBeamIds.Contains(ele_Beam1.Id.IntegerValue))
+                            locatedBeamIds.Add(ele_Beam1.Id.IntegerValue);
+                        unlocatedBeamIds.Remove(ele_Beam1.Id.IntegerValue);
                     }
                 }
             }
             List<Element> handle_List = new List<Element>();
-            foreach (int item in colmn)
+            foreach (int item in unlocatedBeamIds)
             {
                 handle_List.Add(doc.GetElement(new ElementId(item)));
             }

@@ -60,17 +60,17 @@ namespace PlugIn_Rev
             for (int i = 0; i < floor_offset.Count; i++)
             {
                 ParameterFilterElement filterElem = null;
-                int ordinary = 0;
+                int IsFilter = 0;
                 foreach (Element elem in filter_list)
                 {
                     if (elem.Name == "板偏移颜色区分# -" + floor_offset[i].ToString())
                     {
                         filterElem = elem as ParameterFilterElement;
-                        ordinary = 1;
+                        IsFilter = 1;
                         break;
                     }
                 }
-                if (ordinary == 0)
+                if (IsFilter == 0)
                 {
                     filterElem = ParameterFilterElement.Create(doc, "板偏移颜色区分# -" + floor_offset[i].ToString(), cats);
                     filter_list.Add(filterElem);
@@ -92,10 +92,10 @@ namespace PlugIn_Rev
                 doc.ActiveView.SetFilterVisibility(filterElem.Id, true);
             }
 
-            List<string> leftThick = new List<string>();
+            List<string> offsetList = new List<string>();
             for (int i = 0; i < floor_offset.Count; i++)
-                leftThick.Add(UnitUtils.Convert(floor_offset[i], DisplayUnitType.DUT_DECIMAL_FEET, DisplayUnitType.DUT_MILLIMETERS).ToString());
-            return leftThick;
+                offsetList.Add(UnitUtils.Convert(floor_offset[i], DisplayUnitType.DUT_DECIMAL_FEET, DisplayUnitType.DUT_MILLIMETERS).ToString());
+            return offsetList;
         }
 
         public List<string> CheckBeamTypeByColor_Rev(Document doc, Application app)
@@ -119,8 +119,7 @@ namespace PlugIn_Rev
                     beam_type.Add(temp);
             }
 
-            var colour_range = app.BackgroundColor;
-            var color_group = PlugInCommonTool.GetColorGroup(beam_type.Count, colour_range);
+            var color_group = PlugInCommonTool.GetColorGroup(beam_type.Count, app.BackgroundColor);
             if (color_group == null)
             {
                 TaskDialog.Show("提示", "种类数量超出范围，操作失败！");
@@ -138,17 +137,17 @@ namespace PlugIn_Rev
             for (int i = 0; i < beam_type.Count; i++)
             {
                 ParameterFilterElement filterElem = null;
-                int ordinary = 0;
+                int IsFilter = 0;
                 foreach (Element elem in filter_list)
                 {
                     if (elem.Name == "梁类型颜色区分# -" + beam_type[i])
                     {
                         filterElem = elem as ParameterFilterElement;
-                        ordinary = 1;
+                        IsFilter = 1;
                         break;
                     }
                 }
-                if (ordinary == 0)
+                if (IsFilter == 0)
                 {
                     filterElem = ParameterFilterElement.Create(doc, "梁类型颜色区分# -" + beam_type[i], cats);
                     filter_list.Add(filterElem);
@@ -219,17 +218,17 @@ namespace PlugIn_Rev
             for (int i = 0; i < beam_offset.Count; i++)
             {
                 ParameterFilterElement filterElem = null;
-                int ordinary = 0;
+                int IsFilter = 0;
                 foreach (Element elem in filter_list)
                 {
                     if (elem.Name == "梁偏移颜色区分# -" + beam_offset[i].ToString())
                     {
                         filterElem = elem as ParameterFilterElement;
-                        ordinary = 1;
+                        IsFilter = 1;
                         break;
                     }
                 }
-                if (ordinary == 0)
+                if (IsFilter == 0)
                 {
                     filterElem = ParameterFilterElement.Create(doc, "梁偏移颜色区分# -" + beam_offset[i].ToString(), cats);
                     filter_list.Add(filterElem);
@@ -255,10 +254,10 @@ namespace PlugIn_Rev
                 doc.ActiveView.SetFilterVisibility(filterElem.Id, true);
             }
 
-            List<string> leftThick = new List<string>();
+            List<string> offsetList = new List<string>();
             for (int i = 0; i < beam_offset.Count; i++)
-                leftThick.Add(UnitUtils.Convert(beam_offset[i], DisplayUnitType.DUT_DECIMAL_FEET, DisplayUnitType.DUT_MILLIMETERS).ToString());
-            return leftThick;
+                offsetList.Add(UnitUtils.Convert(beam_offset[i], DisplayUnitType.DUT_DECIMAL_FEET, DisplayUnitType.DUT_MILLIMETERS).ToString());
+            return offsetList;
         }
         public List<string> CheckBeamAndFloorOffsetByColor_Rev(Document doc, Application app)
         {
@@ -317,17 +316,17 @@ namespace PlugIn_Rev
             {
                 {
                     ParameterFilterElement filterElem = null;
-                    int ordinary = 0;
+                    int IsFilter = 0;
                     foreach (Element elem in filter_list)
                     {
                         if (elem.Name == "梁偏移颜色区分# -" + beamFloor_offset[i].ToString())
                         {
                             filterElem = elem as ParameterFilterElement;
-                            ordinary = 1;
+                            IsFilter = 1;
                             break;
                         }
                     }
-                    if (ordinary == 0)
+                    if (IsFilter == 0)
                     {
                         filterElem = ParameterFilterElement.Create(doc, "梁偏移颜色区分# -" + beamFloor_offset[i].ToString(), cats);
                         filter_list.Add(filterElem);
@@ -355,17 +354,17 @@ namespace PlugIn_Rev
 
                 {
                     ParameterFilterElement filterElem = null;
-                    int ordinary = 0;
+                    int IsFilter = 0;
                     foreach (Element elem in filter_list)
                     {
                         if (elem.Name == "板偏移颜色区分# -" + beamFloor_offset[i].ToString())
                         {
                             filterElem = elem as ParameterFilterElement;
-                            ordinary = 1;
+                            IsFilter = 1;
                             break;
                         }
                     }
-                    if (ordinary == 0)
+                    if (IsFilter == 0)
                     {
                         filterElem = ParameterFilterElement.Create(doc, "板偏移颜色区分# -" + beamFloor_offset[i].ToString(), cats2);
                         filter_list.Add(filterElem);
@@ -376,22 +375,22 @@ namespace PlugIn_Rev
                     rules.Add(ParameterFilterRuleFactory.CreateGreaterOrEqualRule(floorOffsetParaId, beamFloor_offset[i] - 0.001, 0));
                     filterElem.SetElementFilter(new ElementParameterFilter(rules));
 
-                    OverrideGraphicSettings OGSwall = new OverrideGraphicSettings();
-                    OGSwall.SetSurfaceForegroundPatternColor(color_group[i + 1]);
-                    OGSwall.SetCutForegroundPatternColor(color_group[i + 1]);
-                    OGSwall.SetCutLineColor(color_group[i + 1]);
-                    OGSwall.SetProjectionLineColor(color_group[i + 1]);
-                    OGSwall.SetCutForegroundPatternId(fillPattern.Id);
-                    OGSwall.SetSurfaceForegroundPatternId(fillPattern.Id);
-                    doc.ActiveView.SetFilterOverrides(filterElem.Id, OGSwall);
+                    OverrideGraphicSettings OGSFloor = new OverrideGraphicSettings();
+                    OGSFloor.SetSurfaceForegroundPatternColor(color_group[i + 1]);
+                    OGSFloor.SetCutForegroundPatternColor(color_group[i + 1]);
+                    OGSFloor.SetCutLineColor(color_group[i + 1]);
+                    OGSFloor.SetProjectionLineColor(color_group[i + 1]);
+                    OGSFloor.SetCutForegroundPatternId(fillPattern.Id);
+                    OGSFloor.SetSurfaceForegroundPatternId(fillPattern.Id);
+                    doc.ActiveView.SetFilterOverrides(filterElem.Id, OGSFloor);
                     doc.ActiveView.SetFilterVisibility(filterElem.Id, true);
                 }
             }
 
-            List<string> leftThick = new List<string>();
+            List<string> offsetList = new List<string>();
             for (int i = 0; i < beamFloor_offset.Count; i++)
-                leftThick.Add(UnitUtils.Convert(beamFloor_offset[i], DisplayUnitType.DUT_DECIMAL_FEET, DisplayUnitType.DUT_MILLIMETERS).ToString());
-            return leftThick;
+                offsetList.Add(UnitUtils.Convert(beamFloor_offset[i], DisplayUnitType.DUT_DECIMAL_FEET, DisplayUnitType.DUT_MILLIMETERS).ToString());
+            return offsetList;
         }
 
 

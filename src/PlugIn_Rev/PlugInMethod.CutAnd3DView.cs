@@ -24,15 +24,15 @@ namespace PlugIn_Rev
         /// <param name="opt"></param>
         public void LetFloorCutBeamBySelected_Rev(Document doc, List<Element> FloorList, List<Element> BeamList,Options opt)
         {
-            ICollection<ElementId> Bes = new List<ElementId>();
+            ICollection<ElementId> targetIds = new List<ElementId>();
             foreach (Element e in BeamList)
             {
-                Bes.Add(e.Id);
+                targetIds.Add(e.Id);
             }
-            if (Bes.Count == 0) return;
+            if (targetIds.Count == 0) return;
             foreach (Element e in FloorList)
             {
-                FilteredElementCollector Felecol = new FilteredElementCollector(doc, Bes);
+                FilteredElementCollector Felecol = new FilteredElementCollector(doc, targetIds);
                 Felecol.OfCategory(BuiltInCategory.OST_StructuralFraming).OfClass(typeof(FamilyInstance));
     
                 BoundingBoxXYZ bb = e.get_BoundingBox(doc.ActiveView);
@@ -45,7 +45,7 @@ namespace PlugIn_Rev
                     {
                         //如果尚未连接则连接
                         if (!JoinGeometryUtils.AreElementsJoined(doc, e, e1)) JoinGeometryUtils.JoinGeometry(doc, e, e1);
-                        //判断是切割者then构件还是被切割者then构件
+                        //判断是切割者构件还是被切割者构件
                         //如果e是切割者e1是被切割者
                         if (!JoinGeometryUtils.IsCuttingElementInJoin(doc, e, e1)) JoinGeometryUtils.SwitchJoinOrder(doc, e, e1);
 
@@ -64,15 +64,15 @@ namespace PlugIn_Rev
         /// <param name="opt"></param>
         public void LetWallCutFloorBySelected_Rev(Document doc, List<Element> WallList, List<Element> FloorList, Options opt)
         {
-            ICollection<ElementId> Bes = new List<ElementId>();
+            ICollection<ElementId> targetIds = new List<ElementId>();
             foreach (Element e in FloorList)
             {
-                Bes.Add(e.Id);
+                targetIds.Add(e.Id);
             }
-            if (Bes.Count == 0) return;
+            if (targetIds.Count == 0) return;
             foreach (Element e in WallList)
             {
-                FilteredElementCollector Felecol = new FilteredElementCollector(doc, Bes);
+                FilteredElementCollector Felecol = new FilteredElementCollector(doc, targetIds);
                 Felecol.OfClass(typeof(Floor));
 
                 BoundingBoxXYZ bb = e.get_BoundingBox(doc.ActiveView);
@@ -85,7 +85,7 @@ namespace PlugIn_Rev
                     {
                         //如果尚未连接则连接
                         if (!JoinGeometryUtils.AreElementsJoined(doc, e, e1)) JoinGeometryUtils.JoinGeometry(doc, e, e1);
-                        //判断是切割者then构件还是被切割者then构件
+                        //判断是切割者构件还是被切割者构件
                         //墙切楼板，则判断墙是否为切割者，如果不是切割者则切换连接顺序
                         if (!JoinGeometryUtils.IsCuttingElementInJoin(doc, e, e1)) JoinGeometryUtils.SwitchJoinOrder(doc, e1, e);
 
@@ -105,15 +105,15 @@ namespace PlugIn_Rev
         /// <param name="opt"></param>
         public void LetFloorCutWallBySelected_Rev(Document doc, List<Element> FloorList, List<Element> WallList, Options opt)
         {
-            ICollection<ElementId> Bes = new List<ElementId>();
+            ICollection<ElementId> targetIds = new List<ElementId>();
             foreach (Element e in FloorList)
             {
-                Bes.Add(e.Id);
+                targetIds.Add(e.Id);
             }
-            if (Bes.Count == 0) return;
+            if (targetIds.Count == 0) return;
             foreach (Element e in WallList)
             {
-                FilteredElementCollector Felecol = new FilteredElementCollector(doc, Bes);
+                FilteredElementCollector Felecol = new FilteredElementCollector(doc, targetIds);
                 Felecol.OfClass(typeof(Floor));
 
                 BoundingBoxXYZ bb = e.get_BoundingBox(doc.ActiveView);
@@ -126,7 +126,7 @@ namespace PlugIn_Rev
                     {
                         //如果尚未连接则连接
                         if (!JoinGeometryUtils.AreElementsJoined(doc, e, e1)) JoinGeometryUtils.JoinGeometry(doc, e, e1);
-                        //判断是切割者then构件还是被切割者then构件，楼板切墙，则判断楼板是否为切割者，如果不是切割者则设置为切割者
+                        //判断是切割者构件还是被切割者构件，楼板切墙，则判断楼板是否为切割者，如果不是切割者则设置为切割者
                         if (!JoinGeometryUtils.IsCuttingElementInJoin(doc, e1, e)) JoinGeometryUtils.SwitchJoinOrder(doc, e1, e);
 
                     }
@@ -145,15 +145,15 @@ namespace PlugIn_Rev
         /// <param name="opt"></param>
         public void LetColumnCutFloorBySelected_Rev(Document doc, List<Element> ColumnList, List<Element> FloorList, Options opt)
         {
-            ICollection<ElementId> Bes = new List<ElementId>();
+            ICollection<ElementId> targetIds = new List<ElementId>();
             foreach (Element e in FloorList)
             {
-                Bes.Add(e.Id);
+                targetIds.Add(e.Id);
             }
-            if (Bes.Count == 0) return;
+            if (targetIds.Count == 0) return;
             foreach (Element e in ColumnList)
             {
-                FilteredElementCollector Felecol = new FilteredElementCollector(doc, Bes);
+                FilteredElementCollector Felecol = new FilteredElementCollector(doc, targetIds);
                 Felecol.OfClass(typeof(Floor));
 
                 BoundingBoxXYZ bb = e.get_BoundingBox(doc.ActiveView);
@@ -166,7 +166,7 @@ namespace PlugIn_Rev
                     {
                         //如果尚未连接则连接
                         if (!JoinGeometryUtils.AreElementsJoined(doc, e, e1)) JoinGeometryUtils.JoinGeometry(doc, e, e1);
-                        //判断是切割者then构件还是被切割者then构件
+                        //判断是切割者构件还是被切割者构件
                         if (!JoinGeometryUtils.IsCuttingElementInJoin(doc, e, e1)) JoinGeometryUtils.SwitchJoinOrder(doc, e1, e);
 
                     }
@@ -184,15 +184,15 @@ namespace PlugIn_Rev
         /// <param name="opt"></param>
         public void LetFloorCutColumnBySelected_Rev(Document doc, List<Element> FloorList, List<Element> ColumnList, Options opt)
         {
-            ICollection<ElementId> Bes = new List<ElementId>();
+            ICollection<ElementId> targetIds = new List<ElementId>();
             foreach (Element e in FloorList)
             {
-                Bes.Add(e.Id);
+                targetIds.Add(e.Id);
             }
-            if (Bes.Count == 0) return;
+            if (targetIds.Count == 0) return;
             foreach (Element e in ColumnList)
             {
-                FilteredElementCollector Felecol = new FilteredElementCollector(doc, Bes);
+                FilteredElementCollector Felecol = new FilteredElementCollector(doc, targetIds);
                 Felecol.OfClass(typeof(Floor));
 
                 BoundingBoxXYZ bb = e.get_BoundingBox(doc.ActiveView);
@@ -205,7 +205,7 @@ namespace PlugIn_Rev
                     {
                         //如果尚未连接则连接
                         if (!JoinGeometryUtils.AreElementsJoined(doc, e, e1)) JoinGeometryUtils.JoinGeometry(doc, e, e1);
-                        //判断是切割者then构件还是被切割者then构件
+                        //判断是切割者构件还是被切割者构件
                         if (!JoinGeometryUtils.IsCuttingElementInJoin(doc, e1, e)) JoinGeometryUtils.SwitchJoinOrder(doc, e1, e);
 
                     }
@@ -223,15 +223,15 @@ namespace PlugIn_Rev
         /// <param name="opt"></param>
         public void LetColumnCutWallBySelected_Rev(Document doc, List<Element> ColumnList, List<Element> WallList, Options opt)
         {
-            ICollection<ElementId> Bes = new List<ElementId>();
+            ICollection<ElementId> targetIds = new List<ElementId>();
             foreach (Element e in WallList)
             {
-                Bes.Add(e.Id);
+                targetIds.Add(e.Id);
             }
-            if (Bes.Count == 0) return;
+            if (targetIds.Count == 0) return;
             foreach (Element e in ColumnList)
             {
-                FilteredElementCollector Felecol = new FilteredElementCollector(doc, Bes);
+                FilteredElementCollector Felecol = new FilteredElementCollector(doc, targetIds);
                 Felecol.OfClass(typeof(Wall));
 
                 BoundingBoxXYZ bb = e.get_BoundingBox(doc.ActiveView);
@@ -244,7 +244,7 @@ namespace PlugIn_Rev
                     {
                         //如果尚未连接则连接
                         if (!JoinGeometryUtils.AreElementsJoined(doc, e, e1)) JoinGeometryUtils.JoinGeometry(doc, e, e1);
-                        //判断是切割者then构件还是被切割者then构件
+                        //判断是切割者构件还是被切割者构件
                         if (!JoinGeometryUtils.IsCuttingElementInJoin(doc, e, e1)) JoinGeometryUtils.SwitchJoinOrder(doc, e, e1);
 
                     }
@@ -262,15 +262,15 @@ namespace PlugIn_Rev
         /// <param name="opt"></param>
         public void LetWallCutColumnBySelected_Rev(Document doc, List<Element> WallList, List<Element> ColumnList, Options opt)
         {
-            ICollection<ElementId> Bes = new List<ElementId>();
+            ICollection<ElementId> targetIds = new List<ElementId>();
             foreach (Element e in WallList)
             {
-                Bes.Add(e.Id);
+                targetIds.Add(e.Id);
             }
-            if (Bes.Count == 0) return;
+            if (targetIds.Count == 0) return;
             foreach (Element e in ColumnList)
             {
-                FilteredElementCollector Felecol = new FilteredElementCollector(doc, Bes);
+                FilteredElementCollector Felecol = new FilteredElementCollector(doc, targetIds);
                 Felecol.OfClass(typeof(Wall));
 
                 BoundingBoxXYZ bb = e.get_BoundingBox(doc.ActiveView);
@@ -283,7 +283,7 @@ namespace PlugIn_Rev
                     {
                         //如果尚未连接则连接
                         if (!JoinGeometryUtils.AreElementsJoined(doc, e, e1)) JoinGeometryUtils.JoinGeometry(doc, e, e1);
-                        //判断是切割者then构件还是被切割者then构件
+                        //判断是切割者构件还是被切割者构件
                         if (!JoinGeometryUtils.IsCuttingElementInJoin(doc, e1, e)) JoinGeometryUtils.SwitchJoinOrder(doc, e, e1);
 
                     }
@@ -300,15 +300,15 @@ namespace PlugIn_Rev
         /// <param name="opt"></param>
         public void LetColumnCutBeamBySelected_Rev(Document doc, List<Element> ColumnList, List<Element> BeamList, Options opt)
         {
-            ICollection<ElementId> Bes = new List<ElementId>();
+            ICollection<ElementId> targetIds = new List<ElementId>();
             foreach (Element e in BeamList)
             {
-                Bes.Add(e.Id);
+                targetIds.Add(e.Id);
             }
-            if (Bes.Count == 0) return;
+            if (targetIds.Count == 0) return;
             foreach (Element e in ColumnList)
             {
-                FilteredElementCollector Felecol = new FilteredElementCollector(doc, Bes);
+                FilteredElementCollector Felecol = new FilteredElementCollector(doc, targetIds);
                 Felecol.OfCategory(BuiltInCategory.OST_StructuralFraming).OfClass(typeof(FamilyInstance));
 
                 BoundingBoxXYZ bb = e.get_BoundingBox(doc.ActiveView);
@@ -321,7 +321,7 @@ namespace PlugIn_Rev
                     {
                         //如果尚未连接则连接
                         if (!JoinGeometryUtils.AreElementsJoined(doc, e, e1)) JoinGeometryUtils.JoinGeometry(doc, e, e1);
-                        //判断是切割者then构件还是被切割者then构件
+                        //判断是切割者构件还是被切割者构件
                         //如果e是切割者e1是被切割者
                         if (!JoinGeometryUtils.IsCuttingElementInJoin(doc, e, e1)) JoinGeometryUtils.SwitchJoinOrder(doc, e, e1);
 
@@ -340,16 +340,16 @@ namespace PlugIn_Rev
         /// <param name="opt"></param>
         public void LetBeamCutConsAndStairsColumnBySelected_Rev(Document doc, List<Element> BeamList, List<Element> ColumnList, Options opt)
         {
-            ICollection<ElementId> Bes = new List<ElementId>();
+            ICollection<ElementId> targetIds = new List<ElementId>();
             foreach (Element e in BeamList)
             {
                 FamilyInstance f = e as FamilyInstance;
                 if (f.Symbol.Family.Name.Contains("圈梁") || f.Name.Contains("圈梁") ||
                     f.Symbol.Family.Name.Contains("梯梁") || f.Name.Contains("梯梁") ||
                     f.Symbol.Family.Name.Contains("楼梯") || f.Name.Contains("楼梯")) continue;
-                Bes.Add(e.Id);
+                targetIds.Add(e.Id);
             }
-            if (Bes.Count == 0) return;
+            if (targetIds.Count == 0) return;
             foreach (Element e in ColumnList)
             {
                 FamilyInstance f = e as FamilyInstance;
@@ -357,7 +357,7 @@ namespace PlugIn_Rev
                     f.Symbol.Family.Name.Contains("梯柱") || f.Name.Contains("梯柱") ||
                     f.Symbol.Family.Name.Contains("楼梯") || f.Name.Contains("楼梯") ||
                     f.Symbol.Family.Name.Contains("吊柱") || f.Name.Contains("吊柱"))) continue;
-                FilteredElementCollector Felecol = new FilteredElementCollector(doc, Bes);
+                FilteredElementCollector Felecol = new FilteredElementCollector(doc, targetIds);
                 
                 BoundingBoxXYZ bb = e.get_BoundingBox(doc.ActiveView);
                 Outline outline = new Outline(bb.Min, bb.Max);
@@ -367,7 +367,7 @@ namespace PlugIn_Rev
                 {
                     try
                     {
-                        //判断是切割者then构件还是被切割者then构件
+                        //判断是切割者构件还是被切割者构件
                         //如果e1不是切割者则切换连接顺序
                         if (!JoinGeometryUtils.IsCuttingElementInJoin(doc, e1, e)) JoinGeometryUtils.SwitchJoinOrder(doc, e, e1);
 
@@ -386,18 +386,18 @@ namespace PlugIn_Rev
         /// <param name="opt"></param>
         public void LetBeamCutBrudgingAndLowSlabBySelected_Rev(Document doc, List<Element> BeamList, List<Element> SlabList, Options opt)
         {
-            ICollection<ElementId> Bes = new List<ElementId>();
+            ICollection<ElementId> targetIds = new List<ElementId>();
             foreach (Element e in BeamList)
             {
-                Bes.Add(e.Id);
+                targetIds.Add(e.Id);
             }
-            if (Bes.Count == 0) return;
+            if (targetIds.Count == 0) return;
             foreach (Element e in SlabList)
             {
                 Floor f = e as Floor;
                 if (f.FloorType.Name.Contains("挑板") || f.Name.Contains("挑板"))
                 {
-                    FilteredElementCollector Felecol = new FilteredElementCollector(doc, Bes);
+                    FilteredElementCollector Felecol = new FilteredElementCollector(doc, targetIds);
                     BoundingBoxXYZ bb = e.get_BoundingBox(doc.ActiveView);
                     Outline outline = new Outline(bb.Min, bb.Max);
                     BoundingBoxIntersectsFilter bbfilter = new BoundingBoxIntersectsFilter(outline);
@@ -406,7 +406,7 @@ namespace PlugIn_Rev
                     {
                         try
                         {
-                            //判断是切割者then构件还是被切割者then构件
+                            //判断是切割者构件还是被切割者构件
                             //如果e1不是切割者则切换连接顺序
                             if (!JoinGeometryUtils.IsCuttingElementInJoin(doc, e1, e)) JoinGeometryUtils.SwitchJoinOrder(doc, e, e1);
 
@@ -419,7 +419,7 @@ namespace PlugIn_Rev
                     double elevation = f.get_Parameter(BuiltInParameter.FLOOR_HEIGHTABOVELEVEL_PARAM).AsDouble();
                     if (!f.FloorType.Name.Contains("挑板")&& !f.Name.Contains("挑板") && Math.Abs(elevation) > 0.01)
                     { 
-                        FilteredElementCollector Felecol = new FilteredElementCollector(doc, Bes);
+                        FilteredElementCollector Felecol = new FilteredElementCollector(doc, targetIds);
                         BoundingBoxXYZ bb = e.get_BoundingBox(doc.ActiveView);
                         Outline outline = new Outline(bb.Min, bb.Max);
                         BoundingBoxIntersectsFilter bbfilter = new BoundingBoxIntersectsFilter(outline);
@@ -434,7 +434,7 @@ namespace PlugIn_Rev
                             if (Math.Abs(p1.AsDouble() + p3.AsDouble() - elevation) < 0.01) continue;
                             try
                             {
-                                //判断是切割者then构件还是被切割者then构件
+                                //判断是切割者构件还是被切割者构件
                                 //如果e1不是切割者则切换连接顺序
                                 if (!JoinGeometryUtils.IsCuttingElementInJoin(doc, e1, e)) JoinGeometryUtils.SwitchJoinOrder(doc, e, e1);
 
@@ -456,7 +456,7 @@ namespace PlugIn_Rev
         {
             View3D view3d = null;
 
-            FilteredElementCollector fechfec = new FilteredElementCollector(doc);
+            FilteredElementCollector collector = new FilteredElementCollector(doc);
 
             #region
             using (Autodesk.Revit.DB.Transaction transaction = new Autodesk.Revit.DB.Transaction(doc, "校审-楼层三维"))
@@ -465,9 +465,9 @@ namespace PlugIn_Rev
                 {
                     transaction.Start();
                     #region 删除之前放置的视口
-                    fechfec = new FilteredElementCollector(doc);
-                    fechfec.OfClass(typeof(Autodesk.Revit.DB.View3D));
-                    foreach (Element e1 in fechfec)
+                    collector = new FilteredElementCollector(doc);
+                    collector.OfClass(typeof(Autodesk.Revit.DB.View3D));
+                    foreach (Element e1 in collector)
                     {
                         if (e1.Name == "临时视图-楼层三维")
                         {
@@ -480,9 +480,9 @@ namespace PlugIn_Rev
                     #region 获取之前创建的三维视图
                     if (view3d == null)
                     {
-                        fechfec = new FilteredElementCollector(doc);
-                        fechfec.OfClass(typeof(ViewFamilyType));
-                        foreach (ViewFamilyType v in fechfec.ToList())
+                        collector = new FilteredElementCollector(doc);
+                        collector.OfClass(typeof(ViewFamilyType));
+                        foreach (ViewFamilyType v in collector.ToList())
                             if (v.Name.Contains("三维视图")) view3d = View3D.CreateIsometric(doc, v.Id);
                     }
                     #endregion
@@ -506,7 +506,7 @@ namespace PlugIn_Rev
                     {
                         if (item.Location is LocationCurve)
                         {
-                            LocationCurve locationCurve = (LocationCurve)(item.Location as LocationCurve);
+                            LocationCurve locationCurve = item.Location as LocationCurve;
                             IList<XYZ> pointList = locationCurve.Curve.Tessellate();
                             foreach (XYZ xyz in pointList) xYZs.Add(xyz);
                         }
@@ -515,13 +515,13 @@ namespace PlugIn_Rev
                     {
                         if (item.Location is LocationCurve)
                         {
-                            LocationCurve locationCurve = (LocationCurve)(item.Location as LocationCurve);
+                            LocationCurve locationCurve = item.Location as LocationCurve;
                             IList<XYZ> pointList = locationCurve.Curve.Tessellate();
                             foreach (XYZ xyz in pointList) xYZs.Add(xyz);
                         }
                         if (item.Location is LocationPoint)
                         {
-                            LocationPoint locationPoint = (LocationPoint)(item.Location as LocationPoint);
+                            LocationPoint locationPoint = item.Location as LocationPoint;
                             xYZs.Add(locationPoint.Point);
                         }
                     }
@@ -530,8 +530,7 @@ namespace PlugIn_Rev
                         xYZs.Add(item.get_BoundingBox(view).Min);
                         xYZs.Add(item.get_BoundingBox(view).Max);
                     }
-                    View3D view3D = view3d;
-                    BoundingBoxXYZ bb = view3D.GetSectionBox();
+                    BoundingBoxXYZ bb = view3d.GetSectionBox();
                     if (xYZs.Count == 0)
                     {
                         xYZmin = new XYZ(bb.Min.X, bb.Min.Y, min);
@@ -558,7 +557,7 @@ namespace PlugIn_Rev
                     }
                     bb.Min = xYZmin;
                     bb.Max = xYZmax;
-                    view3D.SetSectionBox(bb);
+                    view3d.SetSectionBox(bb);
                     if (view3d.GetParameters("子规程").Count > 0)
                         view3d.GetParameters("子规程").First().Set("S01_三维视图");
                     view3d.DisplayStyle = DisplayStyle.ShadingWithEdges;

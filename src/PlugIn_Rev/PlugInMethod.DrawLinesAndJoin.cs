@@ -32,11 +32,6 @@ namespace PlugIn_Rev
                     revitpoint0 = sel.PickPoint("点1");
                     revitpoint1 = sel.PickPoint("点2");
                     Autodesk.Revit.DB.Line revitline01 = Autodesk.Revit.DB.Line.CreateBound(revitpoint0, revitpoint1);
-                    XYZ revitdir0 = (revitpoint1 - revitpoint0).Normalize();
-                    XYZ revitdir = PlugInCommonTool.GetVerticalDir(revitdir0, 1).Normalize();
-                    double distnace = 10 * uiview.GetZoomCorners()[0].DistanceTo(uiview.GetZoomCorners()[1]);
-                    Autodesk.Revit.DB.Line revitline0 = Autodesk.Revit.DB.Line.CreateBound(revitpoint0 + revitdir * distnace, revitpoint0 - revitdir * distnace);
-                    Autodesk.Revit.DB.Line revitline1 = Autodesk.Revit.DB.Line.CreateBound(revitpoint1 + revitdir * distnace, revitpoint1 - revitdir * distnace);
                     form = new PlugInWindows.FloorholeTransparentForm(uiview, revitpoint0, revitpoint1);      
                     form.revitpoint0 = revitpoint0;
                     form.revitpoint1 = revitpoint1;
@@ -334,11 +329,11 @@ namespace PlugIn_Rev
             {
                 if ((elem as FamilyInstance).Symbol.GetParameters("H").Count == 0) { continue; }
                 double h1 = (elem as FamilyInstance).Symbol.GetParameters("H").First().AsDouble();
-                FilteredElementCollector up = new FilteredElementCollector(doc, list);
+                FilteredElementCollector collector = new FilteredElementCollector(doc, list);
                 BoundingBoxXYZ bb = elem.get_BoundingBox(doc.ActiveView);
                 BoundingBoxIntersectsFilter bbfilter = new BoundingBoxIntersectsFilter(new Outline(bb.Min, bb.Max));
-                up.WherePasses(bbfilter);
-                foreach (Element el in up)
+                collector.WherePasses(bbfilter);
+                foreach (Element el in collector)
                 {
                     if (elem.Id.IntegerValue == el.Id.IntegerValue) { continue; }
                     try
@@ -372,11 +367,11 @@ namespace PlugIn_Rev
             if (list.Count == 0) return;
             foreach (Element elem in AList)
             {
-                FilteredElementCollector up = new FilteredElementCollector(doc, list);
+                FilteredElementCollector collector = new FilteredElementCollector(doc, list);
                 BoundingBoxXYZ bb = elem.get_BoundingBox(doc.ActiveView);
                 BoundingBoxIntersectsFilter bbfilter = new BoundingBoxIntersectsFilter(new Outline(bb.Min, bb.Max));
-                up.WherePasses(bbfilter);
-                foreach (Element el in up)
+                collector.WherePasses(bbfilter);
+                foreach (Element el in collector)
                 {
                     if (elem.Id.IntegerValue == el.Id.IntegerValue) { continue; }
                     try
@@ -395,11 +390,11 @@ namespace PlugIn_Rev
             if (list.Count == 0) return;
             foreach (Element elem in WallList)
             {
-                FilteredElementCollector up = new FilteredElementCollector(doc, list);
+                FilteredElementCollector collector = new FilteredElementCollector(doc, list);
                 BoundingBoxXYZ bb = elem.get_BoundingBox(doc.ActiveView);
                 BoundingBoxIntersectsFilter bbfilter = new BoundingBoxIntersectsFilter(new Outline(bb.Min, bb.Max));
-                up.WherePasses(bbfilter);
-                foreach (Element el in up)
+                collector.WherePasses(bbfilter);
+                foreach (Element el in collector)
                 {
                     try
                     {
@@ -419,12 +414,12 @@ namespace PlugIn_Rev
             if (list.Count == 0) return;
             foreach (Element elem in WallList)
             {
-                FilteredElementCollector up = new FilteredElementCollector(doc, list);
-                up.OfCategory(BuiltInCategory.OST_StructuralFraming).OfClass(typeof(FamilyInstance));
+                FilteredElementCollector collector = new FilteredElementCollector(doc, list);
+                collector.OfCategory(BuiltInCategory.OST_StructuralFraming).OfClass(typeof(FamilyInstance));
                 BoundingBoxXYZ bb = elem.get_BoundingBox(doc.ActiveView);
                 BoundingBoxIntersectsFilter bbfilter = new BoundingBoxIntersectsFilter(new Outline(bb.Min, bb.Max));
-                up.WherePasses(bbfilter);
-                foreach (Element el in up)
+                collector.WherePasses(bbfilter);
+                foreach (Element el in collector)
                 {
                     try
                     {
@@ -444,12 +439,12 @@ namespace PlugIn_Rev
             if (list.Count == 0) return;
             foreach (Element elem in FloorList)
             {
-                FilteredElementCollector up = new FilteredElementCollector(doc, list);
-                up.OfCategory(BuiltInCategory.OST_StructuralFraming).OfClass(typeof(FamilyInstance));
+                FilteredElementCollector collector = new FilteredElementCollector(doc, list);
+                collector.OfCategory(BuiltInCategory.OST_StructuralFraming).OfClass(typeof(FamilyInstance));
                 BoundingBoxXYZ bb = elem.get_BoundingBox(doc.ActiveView);
                 BoundingBoxIntersectsFilter bbfilter = new BoundingBoxIntersectsFilter(new Outline(bb.Min, bb.Max));
-                up.WherePasses(bbfilter);
-                foreach (Element el in up)
+                collector.WherePasses(bbfilter);
+                foreach (Element el in collector)
                 {
                     try
                     {

@@ -36,7 +36,6 @@ namespace PlugIn_Rev
                 XYZ beamp1 = null;
 
                 UV beamp0_2d = null;
-                UV beamp1_2d = null;
                 XYZ beamlinedir = null;
                 try
                 {
@@ -59,7 +58,6 @@ namespace PlugIn_Rev
                     //选择第二个点
                     beamp1 = sel.PickPoint("点2");
                     beamp0_2d = new UV(beamp0.X, beamp0.Y);
-                    beamp1_2d = new UV(beamp1.X, beamp1.Y);
                     dashtransparentform.Visible = false;
                 }
                 catch
@@ -131,18 +129,18 @@ namespace PlugIn_Rev
                         {
                             //1、获取轴线集合
                             int beamdirflag2 = 0;
-                            List<Grid> girdlist = new List<Grid>();
+                            List<Grid> gridlist = new List<Grid>();
                             foreach (Element gridelem in gridelems)
                             {
-                                Grid girditem = gridelem as Grid;
-                                Autodesk.Revit.DB.Line gridline = girditem.Curve as Autodesk.Revit.DB.Line;
+                                Grid griditem = gridelem as Grid;
+                                Autodesk.Revit.DB.Line gridline = griditem.Curve as Autodesk.Revit.DB.Line;
                                 if (gridline == null) continue;
                                 if (PlugInCommonTool.IsSegmentCross(givedline, gridline))
                                 {
-                                    girdlist.Add(gridelem as Grid);
+                                    gridlist.Add(griditem);
                                 }
                             }
-                            if (girdlist.Count <= 1)
+                            if (gridlist.Count <= 1)
                             {
                                 //如果该轴线根本没有梁或没有2个及以上的轴线交过来那么报警
                                 TaskDialog.Show("提示", "没有与给定线相交的梁或轴线，请重新选择");
@@ -152,10 +150,10 @@ namespace PlugIn_Rev
                             else
                             {
                                 //2、获取轴线切面方向，查看是否有范围不一致的梁
-                                foreach (Element girdlemItemem in girdlist)
+                                foreach (Element gridelem in gridlist)
                                 {
-                                    Grid gridemItemitem = girdlemItemem as Grid;
-                                    Autodesk.Revit.DB.Line gridline = gridemItemitem.Curve as Autodesk.Revit.DB.Line;
+                                    Grid griditem = gridelem as Grid;
+                                    Autodesk.Revit.DB.Line gridline = griditem.Curve as Autodesk.Revit.DB.Line;
                                     //查看轴线方向是否一致
                                     if (beamdirflag2 == 0)
                                         beamlinedir = gridline.Direction;
@@ -178,13 +176,13 @@ namespace PlugIn_Rev
                                 else
                                 {
                                     //标注轴线或者模型线
-                                    XYZ givedlinedir = (girdlist[0].Curve as Autodesk.Revit.DB.Line).Direction;
+                                    XYZ griddir = (gridlist[0].Curve as Autodesk.Revit.DB.Line).Direction;
                                     //投影距离为1m
-                                    XYZ projectdir = PlugInCommonTool.GetVerticalDir(givedlinedir, 1);
+                                    XYZ projectdir = PlugInCommonTool.GetVerticalDir(griddir, 1);
                                     Autodesk.Revit.DB.Line dimline = Autodesk.Revit.DB.Line.CreateBound(beamp0, beamp0 + projectdir);
                                     ReferenceArray refarray = new ReferenceArray();
-                                    foreach (Grid giffitem in girdlist)
-                                        refarray.Append(new Reference(giffitem));
+                                    foreach (Grid griditem in gridlist)
+                                        refarray.Append(new Reference(griditem));
                                     Dimension beamdim = doc.Create.NewDimension(doc.ActiveView, dimline, refarray);
                                 }
                                 trans.Commit();
@@ -216,8 +214,8 @@ namespace PlugIn_Rev
 
                             ReferenceArray refarray2 = new ReferenceArray();
                             List<int> delindex = new List<int>();//被边缘线替代的中心线参照的序号
-                            Autodesk.Revit.DB.Curve linedir1 = (beamlis.First().Location as LocationCurve).Curve;
-                            XYZ linedir2 = (linedir1.GetEndPoint(1) - linedir1.GetEndPoint(0)).Normalize();
+                            Autodesk.Revit.DB.Curve firstbeamcurve = (beamlis.First().Location as LocationCurve).Curve;
+                            XYZ linedir2 = (firstbeamcurve.GetEndPoint(1) - firstbeamcurve.GetEndPoint(0)).Normalize();
                             //先循环获取中心线以及它的面域
                             foreach (FamilyInstance beamelem in beamlis)
                             {
@@ -277,8 +275,8 @@ namespace PlugIn_Rev
                             List<Grid> betweengridlist = new List<Grid>();
                             foreach (Element gridelem in gridelems)
                             {
-                                Grid girditem = gridelem as Grid;
-                                Autodesk.Revit.DB.Line gridline = girditem.Curve as Autodesk.Revit.DB.Line;
+                                Grid griditem = gridelem as Grid;
+                                Autodesk.Revit.DB.Line gridline = griditem.Curve as Autodesk.Revit.DB.Line;
                                 if (gridline == null) continue;
 
                                 //如果这条轴线在遍历集合，那么由于更短，直接忽略   如果两个不平行，那么也忽略
@@ -287,19 +285,19 @@ namespace PlugIn_Rev
                                 {
                                     if (Math.Abs(PlugInCommonTool.GetCosa(gridline.Direction, beamlinedir)) < 0.9999999995065)
                                         continue;
-                                    XYZ gridstartpoint = girditem.Curve.GetEndPoint(0);
+                                    XYZ gridstartpoint = griditem.Curve.GetEndPoint(0);
                                     for (int k = 0; k < linelocs.Count; ++k)
                                     {
                                         if (linelocs[k] == null) continue;
-                                        XYZ gridstartpoint1 = new XYZ(linelocs[k].GetEndPoint(0).X, linelocs[k].GetEndPoint(0).Y, 0);
-                                        XYZ gridendpoint1 = new XYZ(linelocs[k].GetEndPoint(1).X, linelocs[k].GetEndPoint(1).Y, 0);
-                                        double linedistance = PlugInCommonTool.GetDistanceFromPointToLine(gridstartpoint, gridstartpoint1, gridendpoint1);
+                                        XYZ linestartpoint = new XYZ(linelocs[k].GetEndPoint(0).X, linelocs[k].GetEndPoint(0).Y, 0);
+                                        XYZ lineendpoint = new XYZ(linelocs[k].GetEndPoint(1).X, linelocs[k].GetEndPoint(1).Y, 0);
+                                        double linedistance = PlugInCommonTool.GetDistanceFromPointToLine(gridstartpoint, linestartpoint, lineendpoint);
                                         if (PlugInCommonTool.IsNumAlmostEqual(linedistance,0,0.000033))
                                         {
                                             linelocs[k] = null;
                                         }
                                     }
-                                    betweengridlist.Add(gridelem as Grid);
+                                    betweengridlist.Add(griditem);
                                 }
                             }
 
@@ -324,9 +322,9 @@ namespace PlugIn_Rev
                                     XYZ nowcurstartepoint2 = new XYZ(nowcurve2.GetEndPoint(0).X, nowcurve2.GetEndPoint(0).Y, 0);
                                     XYZ nowcurendepoint2 = new XYZ(nowcurve2.GetEndPoint(1).X, nowcurve2.GetEndPoint(1).Y, 0);
 
-                                    foreach (Grid gridstem in betweengridlist)
+                                    foreach (Grid griditem in betweengridlist)
                                     {
-                                        Autodesk.Revit.DB.Curve gridcurve = gridstem.Curve;
+                                        Autodesk.Revit.DB.Curve gridcurve = griditem.Curve;
                                         XYZ gridstartpoint = gridcurve.GetEndPoint(0);
                                         //查看三条线是否共线
                                         double neardistance1 = PlugInCommonTool.GetDistanceFromPointToLine(gridstartpoint, nowcurstartepoint, nowcurendepoint);
@@ -376,7 +374,7 @@ namespace PlugIn_Rev
                                 XYZ beamliemidpoint = (beamlineip1pos + beamlineip2pos) / 2;
 
                                 //用线取交搜索附近是否有其他梁，如果有则去他的边界线，没有则取中心线
-                                FilteredElementCollector linecollector = GetFloorCollectorByLevel_Rev(doc, doc.ActiveView.GenLevel);
+                                FilteredElementCollector floorcollector = GetFloorCollectorByLevel_Rev(doc, doc.ActiveView.GenLevel);
                                 //字体最低的参照面高度
                                 double leastheight = 0.05;
                                 if (beamlis[k].Symbol != null && beamlis[k].Location is LocationCurve && beamlis[k].get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_SHAPE) != null)
@@ -394,7 +392,7 @@ namespace PlugIn_Rev
                                 XYZ boxdetectpointmax = beamliemidpoint + new XYZ(0.01, 0.01, doc.ActiveView.GenLevel.Elevation + 0.05) + floormovedir;
                                 Outline boxheck = new Outline(boxdetectpointmin, boxdetectpointmax);
                                 BoundingBoxIntersectsFilter bdfilter = new BoundingBoxIntersectsFilter(boxheck);
-                                linecollector.WherePasses(bdfilter);
+                                floorcollector.WherePasses(bdfilter);
 
                                 //获取带有体积的正方体
                                 XYZ p1 = boxdetectpointmin;
@@ -414,10 +412,10 @@ namespace PlugIn_Rev
 
                                 //过滤器对象筛选
                                 int nullflag = 0;
-                                foreach (Element elemstem in linecollector)
+                                foreach (Element floorelem in floorcollector)
                                 {
                                     //过滤构建范围内的图元
-                                    FilteredElementCollector collector = new FilteredElementCollector(doc, new List<ElementId>() {(elemstem).Id });
+                                    FilteredElementCollector collector = new FilteredElementCollector(doc, new List<ElementId>() {(floorelem).Id });
                                     ElementIntersectsSolidFilter filter = new ElementIntersectsSolidFilter(sol);
                                     collector.WherePasses(filter);
                                     //如果存在则，说明这两个梁相邻
@@ -509,8 +507,8 @@ namespace PlugIn_Rev
                                 else continue;
                             }
                             //添加轴线
-                            foreach (Grid grfstem in betweengridlist)
-                                refarray2.Append(new Reference(grfstem));
+                            foreach (Grid griditem in betweengridlist)
+                                refarray2.Append(new Reference(griditem));
                             //投影距离为1m,参照线与给定线平行
                             XYZ linedirg = ((beamlis[0].Location as LocationCurve).Curve as Autodesk.Revit.DB.Line).Direction;
                             XYZ projectdir = PlugInCommonTool.GetVerticalDir(linedirg, 1);

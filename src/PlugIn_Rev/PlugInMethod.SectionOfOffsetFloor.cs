@@ -49,8 +49,7 @@ namespace PlugIn_Rev
                     }
                     //获取剖切梁和墙
                     //得到夹角
-                    List<Element> cutBeamList = new List<Element>();
-                    List<Grid> allGrid = new List<Grid>();
+                    List<Element> cutElementList = new List<Element>();
                     Line lineFence = Line.CreateBound(P1, P2);
                     XYZ vecFence = (P2 - P1).Normalize();
                     XYZ vecFence0 = PlugInCommonTool.GetVerticalDir(vecFence, 1).Normalize();
@@ -64,7 +63,7 @@ namespace PlugIn_Rev
                             Line cLine = Line.CreateBound(verList[i], verList[i + 1]);
                             if (PlugInCommonTool.IsSegmentCross(lineFence, cLine) == true)
                             {
-                                cutBeamList.Add(beam);
+                                cutElementList.Add(beam);
                                 break;
                             }
                         }
@@ -79,20 +78,20 @@ namespace PlugIn_Rev
                             Line cLine = Line.CreateBound(verList[i], verList[i + 1]);
                             if (PlugInCommonTool.IsSegmentCross(lineFence, cLine) == true)
                             {
-                                cutBeamList.Add(wall);
+                                cutElementList.Add(wall);
                                 break;
                             }
                         }
                     }
 
-                    if (cutBeamList.Count == 0)
+                    if (cutElementList.Count == 0)
                     {
                         continue;
                     }
 
 
                     //判断剖切梁的位置，并绘制轮廓
-                    foreach (var cutelement in cutBeamList)
+                    foreach (var cutelement in cutElementList)
                     {
                         P1 = lineFence.GetEndPoint(0);//每个构件都从拾取的两点开始（下面会按构件改写）
                         P2 = lineFence.GetEndPoint(1);
@@ -148,9 +147,9 @@ namespace PlugIn_Rev
                             Level l1 = doc.GetElement(cutelement.get_Parameter(BuiltInParameter.WALL_HEIGHT_TYPE).AsElementId()) as Level;
                             Level l2 = doc.GetElement(cutelement.get_Parameter(BuiltInParameter.WALL_BASE_CONSTRAINT).AsElementId()) as Level;
                             if (l1 != null)
-                                zOffset = l1.Elevation + (w as Wall).get_Parameter(BuiltInParameter.WALL_TOP_OFFSET).AsDouble();
+                                zOffset = l1.Elevation + w.get_Parameter(BuiltInParameter.WALL_TOP_OFFSET).AsDouble();
                             else
-                                zOffset = l2.Elevation + (w as Wall).get_Parameter(BuiltInParameter.WALL_USER_HEIGHT_PARAM).AsDouble();
+                                zOffset = l2.Elevation + w.get_Parameter(BuiltInParameter.WALL_USER_HEIGHT_PARAM).AsDouble();
                         }
 
                         //剖切块的背面
@@ -201,7 +200,7 @@ namespace PlugIn_Rev
                         {
 
 
-                            a = cutelement.get_BoundingBox(doc.ActiveView).Max + floormovedir + new XYZ(0, 0, (cutelement as FamilyInstance).get_Parameter(BuiltInParameter.Z_OFFSET_VALUE).AsDouble());
+                            a = cutelement.get_BoundingBox(doc.ActiveView).Max + floormovedir + new XYZ(0, 0, cutelement.get_Parameter(BuiltInParameter.Z_OFFSET_VALUE).AsDouble());
                             b = cutelement.get_BoundingBox(doc.ActiveView).Min + floormovedir;
                         }
                         else if (cutelement is Wall)
@@ -383,9 +382,6 @@ namespace PlugIn_Rev
 
 
                             //获取轮廓
-                            Options op = new Options();
-                            op.ComputeReferences = true;
-                            op.View = doc.ActiveView;
                             List<List<XYZ>> filledPointsXZPlus = new List<List<XYZ>>();
                             List<List<XYZ>> filledPointsXZMinus = new List<List<XYZ>>();
                             XYZ floorStartPoint = null;
@@ -514,10 +510,10 @@ namespace PlugIn_Rev
         FilteredElementCollector(doc);
                                 fr.OfClass(typeof(FilledRegionType));
                                 ElementId id = null;
-                                foreach (Element i in fr)
+                                foreach (Element regionType in fr)
                                 {
-                                    if (i.Name == msWindow.comboBox.SelectedItem as string)
-                                    { id = i.Id; break; }
+                                    if (regionType.Name == msWindow.comboBox.SelectedItem as string)
+                                    { id = regionType.Id; break; }
                                 }
                                 try
                                 {

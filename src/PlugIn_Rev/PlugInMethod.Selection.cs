@@ -65,10 +65,10 @@ namespace PlugIn_Rev
             ElementParameterFilter FilterByLevel = new ElementParameterFilter(RuleByLevel);
 
             //收集
-            FilteredElementCollector CollBeamByLevel = new FilteredElementCollector(doc);
-            CollBeamByLevel.OfCategory(BuiltInCategory.OST_StructuralColumns).OfClass(typeof(FamilyInstance)).WherePasses(FilterByLevel);
+            FilteredElementCollector CollColumnByLevel = new FilteredElementCollector(doc);
+            CollColumnByLevel.OfCategory(BuiltInCategory.OST_StructuralColumns).OfClass(typeof(FamilyInstance)).WherePasses(FilterByLevel);
 
-            return CollBeamByLevel;
+            return CollColumnByLevel;
         }
 
         /// <summary>
@@ -86,10 +86,10 @@ namespace PlugIn_Rev
             ElementParameterFilter FilterByLevel = new ElementParameterFilter(RuleByLevel);
 
             //收集
-            FilteredElementCollector CollBeamByLevel = new FilteredElementCollector(doc);
-            CollBeamByLevel.OfClass(typeof(Wall)).WherePasses(FilterByLevel);
+            FilteredElementCollector CollWallByLevel = new FilteredElementCollector(doc);
+            CollWallByLevel.OfClass(typeof(Wall)).WherePasses(FilterByLevel);
 
-            return CollBeamByLevel;
+            return CollWallByLevel;
         }
 
         /// <summary>
@@ -107,10 +107,10 @@ namespace PlugIn_Rev
             ElementParameterFilter FilterByLevel = new ElementParameterFilter(RuleByLevel);
 
             //收集
-            FilteredElementCollector CollBeamByLevel = new FilteredElementCollector(doc);
-            CollBeamByLevel.OfClass(typeof(Floor)).WherePasses(FilterByLevel);
+            FilteredElementCollector CollFloorByLevel = new FilteredElementCollector(doc);
+            CollFloorByLevel.OfClass(typeof(Floor)).WherePasses(FilterByLevel);
 
-            return CollBeamByLevel;
+            return CollFloorByLevel;
         }
 
         //变更(基础)
@@ -129,9 +129,9 @@ namespace PlugIn_Rev
             ElementParameterFilter FilterByLevel = new ElementParameterFilter(RuleByLevel);
 
             //收集
-            FilteredElementCollector CollBeamByLevel = new FilteredElementCollector(doc);
-            CollBeamByLevel.OfClass(typeof(FamilyInstance)).OfCategory(BuiltInCategory.OST_StructuralFoundation).WherePasses(FilterByLevel);
-            return CollBeamByLevel;
+            FilteredElementCollector CollFoundationByLevel = new FilteredElementCollector(doc);
+            CollFoundationByLevel.OfClass(typeof(FamilyInstance)).OfCategory(BuiltInCategory.OST_StructuralFoundation).WherePasses(FilterByLevel);
+            return CollFoundationByLevel;
         }
 
         /// <summary>
@@ -180,12 +180,10 @@ namespace PlugIn_Rev
             //框选
             foreach (Element element in targetbeam)
             {
-                Element element1 = element;
-
                 int isPassedRect = 1;
                 //做包围检验
                 int isSolid = 0;
-                GeometryElement geoele = element1.get_Geometry(opt);
+                GeometryElement geoele = element.get_Geometry(opt);
                 foreach (GeometryObject geoobj in geoele)
                 {
                     Solid solid = geoobj as Solid;
@@ -280,7 +278,7 @@ namespace PlugIn_Rev
                 }
                 if (isPassedRect == 1 && isSolid == 1)
                 {
-                    list.Add(element1);
+                    list.Add(element);
                 }
             }
 
@@ -334,11 +332,9 @@ namespace PlugIn_Rev
             //框选
             foreach (Element element in targetcol)
             {
-                Element element1 = element;
-
-                if (element1.Location is LocationPoint)
+                if (element.Location is LocationPoint)
                 {
-                    if (!PlugInCommonTool.IsPointInQuadrilateral((element1.Location as LocationPoint).Point, pt1, pt2, pt3, pt4))
+                    if (!PlugInCommonTool.IsPointInQuadrilateral((element.Location as LocationPoint).Point, pt1, pt2, pt3, pt4))
                     {
                         continue;
                     }
@@ -346,7 +342,7 @@ namespace PlugIn_Rev
                 int isPassedRect = 1;
                 //做包围检验
                 int isSolid = 0;
-                GeometryElement geoele = element1.get_Geometry(opt);
+                GeometryElement geoele = element.get_Geometry(opt);
                 foreach (GeometryObject geoobj in geoele)
                 {
                     Solid solid = geoobj as Solid;
@@ -441,7 +437,7 @@ namespace PlugIn_Rev
                 }
                 if (isPassedRect == 1 && isSolid == 1)
                 {
-                    list.Add(element1);
+                    list.Add(element);
                 }
             }
 
@@ -503,11 +499,9 @@ namespace PlugIn_Rev
             //框选
             foreach (Element element in targetwall)
             {
-                Element element1 = element;
-
                 int isPassedRect = 1;
                 //做包围检验
-                GeometryElement geoele = element1.get_Geometry(opt);
+                GeometryElement geoele = element.get_Geometry(opt);
                 foreach (GeometryObject geoobj in geoele)
                 {
                     Solid solid = geoobj as Solid;
@@ -551,7 +545,7 @@ namespace PlugIn_Rev
                 }
                 if (isPassedRect == 1)
                 {
-                    list.Add(element1);
+                    list.Add(element);
                 }
             }
 
@@ -610,11 +604,9 @@ namespace PlugIn_Rev
             //框选
             foreach (Element element in targetfloor)
             {
-                Element element1 = element;
-
                 int isPassedRect = 1;
                 //做包围检验
-                GeometryElement geoele = element1.get_Geometry(opt);
+                GeometryElement geoele = element.get_Geometry(opt);
                 foreach (GeometryObject geoobj in geoele)
                 {
                     Solid solid = geoobj as Solid;
@@ -682,7 +674,7 @@ namespace PlugIn_Rev
                 }
                 if (isPassedRect == 1)
                 {
-                    list.Add(element1);
+                    list.Add(element);
                 }
             }
 
@@ -782,28 +774,28 @@ namespace PlugIn_Rev
             }
             //创建过滤器
             ICollection<ElementId> icoll = new List<ElementId>() { new ElementId(BuiltInCategory.OST_Floors) };
-            ElementId elep1 = new ElementId((int)BuiltInParameter.ELEM_TYPE_PARAM);
+            ElementId paraId = new ElementId((int)BuiltInParameter.ELEM_TYPE_PARAM);
             for (int i = 0; i < floorTypeNameList.Count; i++)
             {
                 ParameterFilterElement pfe1 = null;
-                int pfe11 = 0;
+                int IsFilter = 0;
                 foreach (Element ele in fiList)
                 {
                     if (ele.Name == "板厚颜色区分# -" + floorTypeNameList[i])
                     {
                         pfe1 = ele as ParameterFilterElement;
-                        pfe11 = 1;
+                        IsFilter = 1;
                         break;
                     }
                 }
-                if (pfe11 == 0)
+                if (IsFilter == 0)
                 {
                     pfe1 = ParameterFilterElement.Create(doc, "板厚颜色区分# -" + floorTypeNameList[i], icoll);
                     fiList.Add(pfe1);
                 }
                 //筛选条件
                 IList<FilterRule> list1 = new List<FilterRule>();
-                list1.Add(ParameterFilterRuleFactory.CreateEqualsRule(elep1, floorTypeNameList[i], true));
+                list1.Add(ParameterFilterRuleFactory.CreateEqualsRule(paraId, floorTypeNameList[i], true));
 
 
                 //创建新参数值的ParameterFilterElement

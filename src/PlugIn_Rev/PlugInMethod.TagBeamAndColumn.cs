@@ -30,17 +30,17 @@ namespace PlugIn_Rev
 
             List<Element> beamlist = col1.OfCategory(BuiltInCategory.OST_StructuralFraming).OfClass(typeof(FamilyInstance)).ToList();
 
-            List<string> colnames = new List<string>();
+            List<string> beamnames = new List<string>();
 
             string commonname = "";
 
-            foreach (Element item in beamlist) colnames.Add(item.Name);
+            foreach (Element item in beamlist) beamnames.Add(item.Name);
 
             if (IsUseCommon && beamlist.Count() != 1)
 
             {
 
-                var result = from item in colnames
+                var result = from item in beamnames
 
                              group item by item into gro
 
@@ -138,7 +138,7 @@ namespace PlugIn_Rev
 
                     FilteredElementCollector fec = new FilteredElementCollector(doc, view.Id);
 
-                    List<Element> othercollist = fec.OfCategory(BuiltInCategory.OST_StructuralFraming).OfClass(typeof(FamilyInstance)).ToList();
+                    List<Element> otherbeamlist = fec.OfCategory(BuiltInCategory.OST_StructuralFraming).OfClass(typeof(FamilyInstance)).ToList();
 
                     var ele_bb = beamlist[i].get_BoundingBox(view);
 
@@ -390,9 +390,9 @@ namespace PlugIn_Rev
 
                 double viewgenlevel = view.GenLevel.Elevation;
 
-                double viewbutton = vr.GetOffset(PlanViewPlane.BottomClipPlane);
+                double viewbottom = vr.GetOffset(PlanViewPlane.BottomClipPlane);
 
-                levelheight = viewgenlevel + viewbutton;
+                levelheight = viewgenlevel + viewbottom;
 
             }
 
@@ -612,7 +612,7 @@ namespace PlugIn_Rev
 
         //得到一个结构柱的标注点
 
-        private XYZ GetColTagDimPoint_Rev(Element colelem, double viewbuttonvalue, Options opt)
+        private XYZ GetColTagDimPoint_Rev(Element colelem, double viewbottomvalue, Options opt)
 
         {
 
@@ -620,7 +620,7 @@ namespace PlugIn_Rev
 
             List<XYZ> allpointlist = new List<XYZ>();
 
-            int iscever_Errorflag = 0;
+            int isSolid = 0;
 
             GeometryElement element_geoele = colelem.get_Geometry(opt);
 
@@ -634,7 +634,7 @@ namespace PlugIn_Rev
 
                 if (so.Volume <= 0) { continue; }
 
-                iscever_Errorflag = 1;
+                isSolid = 1;
 
                 foreach (Edge edge in so.Edges)
 
@@ -644,13 +644,13 @@ namespace PlugIn_Rev
 
                     foreach (XYZ point in curve.Tessellate())
 
-                        if (point.Z >= viewbuttonvalue) allpointlist.Add(point);
+                        if (point.Z >= viewbottomvalue) allpointlist.Add(point);
 
                 }
 
             }
 
-            if (iscever_Errorflag == 0)
+            if (isSolid == 0)
 
             {
 
@@ -686,7 +686,7 @@ namespace PlugIn_Rev
 
                                 foreach (XYZ point in curve.Tessellate())
 
-                                    if (point.Z >= viewbuttonvalue) allpointlist.Add(point);
+                                    if (point.Z >= viewbottomvalue) allpointlist.Add(point);
 
                             }
 

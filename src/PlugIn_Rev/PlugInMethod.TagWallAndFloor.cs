@@ -63,10 +63,10 @@ namespace PlugIn_Rev
                     if (item.Name == "S_柱类型标记")
                         IndependentTagList.Add(item as IndependentTag);
                 }
-                foreach (Element item in inputcoltagList)
+                foreach (IndependentTag item in inputcoltagList)
                 {
                     if (item.Name == "S_柱类型标记")
-                        IndependentTagList.Add(item as IndependentTag);
+                        IndependentTagList.Add(item);
                 }
 
                 for (int i = 0; i < els.Count; i++)//墙
@@ -74,34 +74,34 @@ namespace PlugIn_Rev
                     Curve curve = (els[i].Location as LocationCurve).Curve;
                     XYZ source = PlugInCommonTool.LetPointForm3Dto2D(curve.GetEndPoint(0));
                     XYZ target = PlugInCommonTool.LetPointForm3Dto2D(curve.GetEndPoint(1));
-                    XYZ carDir = (target - source).Normalize();
-                    XYZ verDir = PlugInCommonTool.GetVerticalDir(carDir, 1).Normalize();
+                    XYZ wallDir = (target - source).Normalize();
+                    XYZ verDir = PlugInCommonTool.GetVerticalDir(wallDir, 1).Normalize();
 
                     XYZ tagheadPos = null;
                     if (curve.Tessellate().Count() == 2)
                         tagheadPos = (curve.GetEndPoint(0) + curve.GetEndPoint(1)) / 2;
                     else if (curve.Tessellate().Count() > 2)
                         tagheadPos = curve.Tessellate()[curve.Tessellate().Count() / 2];
-                    double angle = PlugInCommonTool.GetCosa(carDir, new XYZ(1, 0, 0));
-                    if (angle >= 0)
+                    double cosa = PlugInCommonTool.GetCosa(wallDir, new XYZ(1, 0, 0));
+                    if (cosa >= 0)
                     {
 
-                        if (PlugInCommonTool.ChaCheng(carDir, verDir).Z > 0)
+                        if (PlugInCommonTool.ChaCheng(wallDir, verDir).Z > 0)
                             verDir = -verDir;
                     }
                     else
                     {
-                        if (PlugInCommonTool.ChaCheng(carDir, verDir).Z < 0)
+                        if (PlugInCommonTool.ChaCheng(wallDir, verDir).Z < 0)
                             verDir = -verDir;
                     }
 
-                    double HalfWallWidth = 0;
+                    double tagOffset = 0;
                     if ((els[i] as Wall).WallType.get_Parameter(BuiltInParameter.WALL_ATTR_WIDTH_PARAM) != null)
-                        HalfWallWidth = (els[i] as Wall).WallType.get_Parameter(BuiltInParameter.WALL_ATTR_WIDTH_PARAM).AsDouble() + 0.27;
+                        tagOffset = (els[i] as Wall).WallType.get_Parameter(BuiltInParameter.WALL_ATTR_WIDTH_PARAM).AsDouble() + 0.27;
                     else
-                        HalfWallWidth = 1.2;
+                        tagOffset = 1.2;
 
-                    tagheadPos += HalfWallWidth * verDir;
+                    tagheadPos += tagOffset * verDir;
 
 
 
@@ -171,8 +171,8 @@ namespace PlugIn_Rev
 
                     double textlenth = (els[i].Name.Count() * 120) / 304.8 / 2 * doc.ActiveView.Scale / 100;
 
-                    XYZ p1 = tagheadPos + carDir * textlenth;
-                    XYZ p2 = tagheadPos + carDir * -textlenth;
+                    XYZ p1 = tagheadPos + wallDir * textlenth;
+                    XYZ p2 = tagheadPos + wallDir * -textlenth;
 
                     Line line1 = Line.CreateBound(p1, p2);
                     int n = 0;
@@ -193,8 +193,8 @@ namespace PlugIn_Rev
                         //双线循环
                         for (int j = 1; j < num; j++)
                         {
-                            XYZ hframe1 = tagheadPos + carDir * (textlenth + (j * 12) / 304.8 * view.Scale / 100);
-                            XYZ hframe2 = tagheadPos + carDir * (-textlenth + (j * 12) / 304.8 * view.Scale / 100);
+                            XYZ hframe1 = tagheadPos + wallDir * (textlenth + (j * 12) / 304.8 * view.Scale / 100);
+                            XYZ hframe2 = tagheadPos + wallDir * (-textlenth + (j * 12) / 304.8 * view.Scale / 100);
                             Line line1p = Line.CreateBound(hframe1, hframe2);
                             int num1 = 0;
                             foreach (Line line2 in linelist)
@@ -207,12 +207,12 @@ namespace PlugIn_Rev
                             }
                             if (num1 == 0)
                             {
-                                tagheadPos = (hframe1 + hframe2) / 2 + carDir * (24 / 304.8 * view.Scale / 100);
+                                tagheadPos = (hframe1 + hframe2) / 2 + wallDir * (24 / 304.8 * view.Scale / 100);
                                 break;
                             }
 
-                            XYZ hframe1n = tagheadPos + carDir * (textlenth - (j * 12) / 304.8 * view.Scale / 100);
-                            XYZ hframe2n = tagheadPos + carDir * (-textlenth - (j * 12) / 304.8 * view.Scale / 100);
+                            XYZ hframe1n = tagheadPos + wallDir * (textlenth - (j * 12) / 304.8 * view.Scale / 100);
+                            XYZ hframe2n = tagheadPos + wallDir * (-textlenth - (j * 12) / 304.8 * view.Scale / 100);
                             Line line1n = Line.CreateBound(hframe1n, hframe2n);
                             int num1n = 0;
                             foreach (Line line2n in linelist)
@@ -225,7 +225,7 @@ namespace PlugIn_Rev
                             }
                             if (num1n == 0)
                             {
-                                tagheadPos = (hframe1n + hframe2n) / 2 - carDir * (24 / 304.8 * view.Scale / 100);
+                                tagheadPos = (hframe1n + hframe2n) / 2 - wallDir * (24 / 304.8 * view.Scale / 100);
                                 break;
                             }
                         }

@@ -209,9 +209,7 @@ namespace PlugIn_Rev
                 }
                 else
                 {
-                    FilteredElementCollector fpcol = new FilteredElementCollector(doc);
-                    fpcol.OfClass(typeof(FillPatternElement));
-                    FillPatternElement solidfp = FillPatternElement.GetFillPatternElementByName
+                    FillPatternElement fillpattern = FillPatternElement.GetFillPatternElementByName
                         (doc, FillPatternTarget.Drafting, patnameList[i]);
 
                     List<ElementId> categories = new List<ElementId>();
@@ -251,9 +249,9 @@ namespace PlugIn_Rev
                     thefilter.SetElementFilter(new ElementParameterFilter(filterrules));
 
                     OverrideGraphicSettings overridesetting = new OverrideGraphicSettings();
-                    overridesetting.SetCutForegroundPatternId(solidfp.Id);
+                    overridesetting.SetCutForegroundPatternId(fillpattern.Id);
                     overridesetting.SetCutForegroundPatternColor(new Autodesk.Revit.DB.Color(180, 180, 180));
-                    overridesetting.SetSurfaceForegroundPatternId(solidfp.Id);
+                    overridesetting.SetSurfaceForegroundPatternId(fillpattern.Id);
                     overridesetting.SetSurfaceForegroundPatternColor(new Autodesk.Revit.DB.Color(180, 180, 180));
                     overridesetting.SetHalftone(true);
                     view.SetFilterOverrides(thefilter.Id, overridesetting);
@@ -309,9 +307,8 @@ namespace PlugIn_Rev
                     if (go is GeometryInstance)
                     {
                         GeometryInstance geoins = go as GeometryInstance;
-                        Transform tran = geoins.Transform;
-                        GeometryElement geoeleft = geoins.GetInstanceGeometry();
-                        foreach (GeometryObject goo in geoeleft)
+                        GeometryElement geoeleins = geoins.GetInstanceGeometry();
+                        foreach (GeometryObject goo in geoeleins)
                         {
                             Solid solid = goo as Solid;
                             if (solid == null)
@@ -392,9 +389,9 @@ namespace PlugIn_Rev
                     isgeosolid = 1;
                     foreach (Face fa in solid.Faces)
                     {
-                        XYZ vec10 = fa.ComputeNormal(new UV()).Normalize();
-                        if (!(vec10.IsAlmostEqualTo(new XYZ(0, 0, 1)) ||
-                            vec10.IsAlmostEqualTo(new XYZ(0, 0, -1))) ||
+                        XYZ facenormal = fa.ComputeNormal(new UV()).Normalize();
+                        if (!(facenormal.IsAlmostEqualTo(new XYZ(0, 0, 1)) ||
+                            facenormal.IsAlmostEqualTo(new XYZ(0, 0, -1))) ||
                             fa.GetEdgesAsCurveLoops().First().Count() < 4)
                             continue;
                         foreach (Curve cur in fa.GetEdgesAsCurveLoops().First())
@@ -437,9 +434,9 @@ namespace PlugIn_Rev
                                     continue;
                                 foreach (Face fa in solid.Faces)
                                 {
-                                    XYZ vec10 = fa.ComputeNormal(new UV()).Normalize();
-                                    if (!(vec10.IsAlmostEqualTo(new XYZ(0, 0, 1)) ||
-                                        vec10.IsAlmostEqualTo(new XYZ(0, 0, -1))) ||
+                                    XYZ facenormal = fa.ComputeNormal(new UV()).Normalize();
+                                    if (!(facenormal.IsAlmostEqualTo(new XYZ(0, 0, 1)) ||
+                                        facenormal.IsAlmostEqualTo(new XYZ(0, 0, -1))) ||
                                         fa.GetEdgesAsCurveLoops().First().Count() < 4)
                                         continue;
                                     foreach (Curve cur in fa.GetEdgesAsCurveLoops().First())

@@ -134,7 +134,7 @@ namespace PlugIn_Rev.PlugInWindows
             {
                 name = doc.Title;
             }
-            PlugInCommonTool.CreatFile(dirPath + "\\" + name + "[ProData]");
+            PlugInCommonTool.CreateFolder(dirPath + "\\" + name + "[ProData]");
 
             FileStream fs = File.Create(dirPath + "\\" + name + "[ProData]\\PlugIn004001.dat");
             StreamWriter sw = new StreamWriter(fs, Encoding.Default);

@@ -77,7 +77,7 @@ namespace PlugIn_Rev.PlugInWindows
             {
                 rvtfileName = doc.Title;
             }
-            PlugInCommonTool.CreatFile(fileFolder + "\\" + rvtfileName + "[ProData]");
+            PlugInCommonTool.CreateFolder(fileFolder + "\\" + rvtfileName + "[ProData]");
             FileStream fs = File.Create(fileFolder + "\\" + rvtfileName + "[ProData]\\PlugIn003001.dat");
             StreamWriter sw = new StreamWriter(fs, Encoding.Default);
 
