@@ -47,7 +47,7 @@ namespace PlugIn_Rev
             else
             {
                 //创建窗口
-                Autodesk.Revit.DB.Rectangle ac = uiActiveView.GetWindowRectangle();
+                Autodesk.Revit.DB.Rectangle rect = uiActiveView.GetWindowRectangle();
 
                 Window myWindow = new PlugInWindows.CheckByColorWindow(commandData);
                 var mainWindowPtr = Process.GetCurrentProcess().MainWindowHandle;
@@ -55,8 +55,8 @@ namespace PlugIn_Rev
                 helper.Owner = mainWindowPtr;
                 myWindow.Show();
 
-                myWindow.Left = ac.Left;
-                myWindow.Top = ac.Top;
+                myWindow.Left = rect.Left;
+                myWindow.Top = rect.Top;
 
                 return Result.Succeeded;
             }

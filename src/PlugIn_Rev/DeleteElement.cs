@@ -39,7 +39,7 @@ namespace PlugIn_Rev
             UIApplication uiApp = commandData.Application;
             Autodesk.Revit.ApplicationServices.Application app = uiApp.Application;
             Document doc = uiApp.ActiveUIDocument.Document;
-            Autodesk.Revit.UI.Selection.Selection selectedElements = uiApp.ActiveUIDocument.Selection;
+            Autodesk.Revit.UI.Selection.Selection sel = uiApp.ActiveUIDocument.Selection;
             UIDocument uidoc = uiApp.ActiveUIDocument;
             #endregion
 
@@ -68,7 +68,7 @@ namespace PlugIn_Rev
                 return Autodesk.Revit.UI.Result.Cancelled;
             }
             //取得当前视图窗口大小和位置
-            global::Autodesk.Revit.DB.Rectangle recCurrentView = uiViewNow.GetWindowRectangle();
+            Autodesk.Revit.DB.Rectangle recCurrentView = uiViewNow.GetWindowRectangle();
             #endregion
 
             #region 预处理设置
@@ -98,12 +98,12 @@ namespace PlugIn_Rev
                     TaskDialogResult tResult = mainDialog.Show();
                     if (tResult == TaskDialogResult.CommandLink2)
                     {
-                        LevelShowWindow dig = new LevelShowWindow(doc);
+                        LevelShowWindow levelShowWindow = new LevelShowWindow(doc);
                         List<Level> levelShowList = PlugInCommonTool.GetSortedLevel(doc);
-                        dig.levList = levelShowList;
-                        dig.Left = (recCurrentView.Left + recCurrentView.Right) / 2 - dig.Width / 2;
-                        dig.Top = (recCurrentView.Top + recCurrentView.Bottom) / 2 - dig.Height / 2;
-                        dig.ShowDialog();
+                        levelShowWindow.levList = levelShowList;
+                        levelShowWindow.Left = (recCurrentView.Left + recCurrentView.Right) / 2 - levelShowWindow.Width / 2;
+                        levelShowWindow.Top = (recCurrentView.Top + recCurrentView.Bottom) / 2 - levelShowWindow.Height / 2;
+                        levelShowWindow.ShowDialog();
                         return Autodesk.Revit.UI.Result.Succeeded;
                     }
                 }
@@ -129,20 +129,20 @@ namespace PlugIn_Rev
             #region 建立进度条界面
             MyWindows.TheWindows thewindows = new MyWindows.TheWindows(recCurrentView);
             IntPtr ptr = System.Diagnostics.Process.GetCurrentProcess().MainWindowHandle;
-            WindowWrapper HandleForRevit3 = new WindowWrapper(ptr);
-            thewindows.Show(HandleForRevit3);
+            WindowWrapper revitWindow = new WindowWrapper(ptr);
+            thewindows.Show(revitWindow);
             thewindows.ProSet(0, 100);
             thewindows.ProSet(0, true, levelPrompt);
             #endregion
             
-            while (true)//for
+            while (true)
             {
                 #region 获取构件选择区域的PickedBox
                 PickedBox pickB = null;
                 //try 为达到按ESC退出循环并结束本方法的目的
                 try
                 {
-                    pickB = selectedElements.PickBox(PickBoxStyle.Enclosing, "拖拽鼠标框选多层编辑的范围");
+                    pickB = sel.PickBox(PickBoxStyle.Enclosing, "拖拽鼠标框选多层编辑的范围");
                 }
                 catch
                 {
@@ -175,20 +175,20 @@ namespace PlugIn_Rev
                 List<Element> beamSelected = new List<Element> { };
                 if (typewithLevel[0] == "梁/")
                 {
-                    beamSelected = PlugInMethodSet.SelectBeamByRect_Rev(doc, myPt1, myPt2, typeCollection, selectedElements);
-                    foreach (Element oo in beamSelected) { elemIDs.Add(oo.Id); }
+                    beamSelected = PlugInMethodSet.SelectBeamByRect_Rev(doc, myPt1, myPt2, typeCollection, sel);
+                    foreach (Element elem in beamSelected) { elemIDs.Add(elem.Id); }
                 }
                 List<Element> columnSelected = new List<Element> { };
                 if (typewithLevel[1] == "柱/")
                 {
-                    columnSelected = PlugInMethodSet.SelectColumnByRect_Rev(doc, myPt1, myPt2, typeCollection, selectedElements);
-                    foreach (Element oo in columnSelected) { elemIDs.Add(oo.Id); }
+                    columnSelected = PlugInMethodSet.SelectColumnByRect_Rev(doc, myPt1, myPt2, typeCollection, sel);
+                    foreach (Element elem in columnSelected) { elemIDs.Add(elem.Id); }
                 }
                 List<Element> wallSelected = new List<Element> { };
                 if (typewithLevel[2] == "墙/")
                 {
-                    wallSelected = PlugInMethodSet.SelectWallByRect_Rev(doc, myPt1, myPt2, typeCollection, selectedElements);
-                    foreach (Element oo in wallSelected) { elemIDs.Add(oo.Id); }
+                    wallSelected = PlugInMethodSet.SelectWallByRect_Rev(doc, myPt1, myPt2, typeCollection, sel);
+                    foreach (Element elem in wallSelected) { elemIDs.Add(elem.Id); }
                 }
                 List<Element> floorSelected = new List<Element>{ };
                 double zDown = UnitUtils.Convert(double.Parse(typewithLevel[typewithLevel.Count - 1]), DisplayUnitType.DUT_MILLIMETERS, DisplayUnitType.DUT_DECIMAL_FEET);
@@ -196,8 +196,8 @@ namespace PlugIn_Rev
                 double zUp = UnitUtils.Convert(double.Parse(typewithLevel[typewithLevel.Count - 3]), DisplayUnitType.DUT_MILLIMETERS, DisplayUnitType.DUT_DECIMAL_FEET);
                 if (typewithLevel[3] == "板/")
                 {
-                    floorSelected = PlugInMethodSet.SelectFloorByRect_Rev(doc, myPt1, myPt2, typeCollection, zUp, zMid, zDown, selectedElements);
-                    foreach (Element oo in floorSelected) { elemIDs.Add(oo.Id); }
+                    floorSelected = PlugInMethodSet.SelectFloorByRect_Rev(doc, myPt1, myPt2, typeCollection, zUp, zMid, zDown, sel);
+                    foreach (Element elem in floorSelected) { elemIDs.Add(elem.Id); }
                 }
                 #endregion
                 #region 若构件集合为空，重新开始循环

@@ -149,9 +149,9 @@ namespace PlugIn_Rev
                     speedUpForm.Left = rect.Left;
                     speedUpForm.Top = rect.Bottom - 35;
                     speedUpForm.ShowDialog();
-                    XYZ leftButtonLocation = selectionPickedBox.Min;
-                    XYZ rightButtonLocation = selectionPickedBox.Max;
-                    if (leftButtonLocation.IsAlmostEqualTo(rightButtonLocation))
+                    XYZ boxMin = selectionPickedBox.Min;
+                    XYZ boxMax = selectionPickedBox.Max;
+                    if (boxMin.IsAlmostEqualTo(boxMax))
                     {
                         functiondataForm.listBox.Items.Clear();
                         functiondataForm.listBox.Items.Add("移动操作未选中任何构件，继续操作选择构件进行移动或按ESC退出......");
@@ -163,21 +163,21 @@ namespace PlugIn_Rev
                         List<Element> beamList = new List<Element>();
                         if (strList[0] == "梁/")//按这个层间编辑相应的种类选择构件，如果已存储，能读取出来进行“梁/柱/墙/”3种标记的判断
                         {
-                            beamList = shareMethod.SelectBeamByRect_Rev(doc, leftButtonLocation, rightButtonLocation, levelNamesList, sel);
+                            beamList = shareMethod.SelectBeamByRect_Rev(doc, boxMin, boxMax, levelNamesList, sel);
                             foreach (Element element in beamList) { elementsList.Add(element); }//先存储最终需要操作的构件
                         }
                         //
                         List<Element> columnList = new List<Element>();
                         if (strList[1] == "柱/")
                         {
-                            columnList = shareMethod.SelectColumnByRect_Rev(doc, leftButtonLocation, rightButtonLocation, levelNamesList, sel);
+                            columnList = shareMethod.SelectColumnByRect_Rev(doc, boxMin, boxMax, levelNamesList, sel);
                             foreach (Element element in columnList) { elementsList.Add(element); }
                         }
                         //
                         List<Element> wallList = new List<Element>();
                         if (strList[2] == "墙/")
                         {
-                            wallList = shareMethod.SelectWallByRect_Rev(doc, leftButtonLocation, rightButtonLocation, levelNamesList, sel);
+                            wallList = shareMethod.SelectWallByRect_Rev(doc, boxMin, boxMax, levelNamesList, sel);
                             foreach (Element element in wallList) { elementsList.Add(element); }
                         }
                         if (elementsList.Count==0)
@@ -252,16 +252,16 @@ namespace PlugIn_Rev
                             {
                                 XYZ dir = null;
                                 XYZ normalDir = new XYZ(1, 0, 0);
-                                double angle = PlugInCommonTool.GetCosa(revit_end - firstPoint, normalDir);
-                                if (angle > 0.9975)
+                                double cosa = PlugInCommonTool.GetCosa(revit_end - firstPoint, normalDir);
+                                if (cosa > 0.9975)
                                 {
                                     dir = new XYZ(1, 0, 0);
                                 }
-                                else if (angle < -0.9975)
+                                else if (cosa < -0.9975)
                                 {
                                     dir = new XYZ(-1, 0, 0);
                                 }
-                                else if (angle < 0.085 && angle > -0.085)
+                                else if (cosa < 0.085 && cosa > -0.085)
                                 {
                                     if (revit_end.DistanceTo(firstPoint + new XYZ(0, 1, 0)) >= revit_end.DistanceTo(firstPoint - new XYZ(0, 1, 0)))
                                     {
@@ -326,11 +326,11 @@ namespace PlugIn_Rev
                 passInfoList.Add("");//板
 
                 Reader.ReadLine();
-                string lev = Reader.ReadLine();
-                if (lev == "FloorNum[0]") passInfoList.Add("");
+                string floorNumLine = Reader.ReadLine();
+                if (floorNumLine == "FloorNum[0]") passInfoList.Add("");
                 else
                 {
-                    passInfoList.Add(lev);
+                    passInfoList.Add(floorNumLine);
                     string name = "";
                     while (name != null)
                     {

@@ -113,9 +113,9 @@ namespace PlugIn_Rev
 
                 //反复操作开始-------------------
                 TheWindows form = new TheWindows(rect);
-                IntPtr ipv = Process.GetCurrentProcess().MainWindowHandle;
-                WindowWrapper hh = new WindowWrapper(ipv);
-                form.Show(hh);
+                IntPtr mainWindowHandle = Process.GetCurrentProcess().MainWindowHandle;
+                WindowWrapper revitWindow = new WindowWrapper(mainWindowHandle);
+                form.Show(revitWindow);
                 form.ProSet(0, 100);
                 form.ProSet(0, true, levelInfor);
                 PlugInWindows.WriteOffsetWindow writeOffsetForm = new PlugInWindows.WriteOffsetWindow();
@@ -201,7 +201,7 @@ namespace PlugIn_Rev
                             }
                             foreach (Element element in floorList)
                             {
-                                List<Element> temlist = new List<Element>();
+                                List<Element> joinedList = new List<Element>();
                                 //被剪切构件取消与相碰构件的关系
                                 ICollection<ElementId> ids = JoinGeometryUtils.GetJoinedElements(doc, element);
                                 foreach (ElementId id in ids)
@@ -209,7 +209,7 @@ namespace PlugIn_Rev
                                     try
                                     {
                                         Element element1 = doc.GetElement(id);
-                                        temlist.Add(element1);
+                                        joinedList.Add(element1);
                                         if (JoinGeometryUtils.AreElementsJoined(doc, element, element1))
                                         {
                                             JoinGeometryUtils.UnjoinGeometry(doc, element, element1);
@@ -224,7 +224,7 @@ namespace PlugIn_Rev
                                 Parameter parameter = element.get_Parameter(BuiltInParameter.FLOOR_HEIGHTABOVELEVEL_PARAM);
                                 parameter.Set(UnitUtils.Convert(writeOffsetForm.offset, DisplayUnitType.DUT_MILLIMETERS, DisplayUnitType.DUT_DECIMAL_FEET) + upMove);
                                 //恢复构件连接
-                                foreach (Element element1 in temlist)
+                                foreach (Element element1 in joinedList)
                                 {
                                     try//未连接的和引发报错
                                     {
@@ -283,11 +283,11 @@ namespace PlugIn_Rev
                 passInfoList.Add("");
                 if (Reader.ReadLine() == "1") passInfoList.Add("板/");
                 else passInfoList.Add("");
-                string lev = Reader.ReadLine();
-                if (lev == "FloorNum[0]") passInfoList.Add("");
+                string floorNumLine = Reader.ReadLine();
+                if (floorNumLine == "FloorNum[0]") passInfoList.Add("");
                 else
                 {
-                    passInfoList.Add(lev);
+                    passInfoList.Add(floorNumLine);
                     string name = "";
                     while (name != null)
                     {

@@ -38,7 +38,7 @@ namespace PlugIn_Rev
             UIApplication uiApp = commandData.Application;
             Autodesk.Revit.ApplicationServices.Application app = uiApp.Application;
             Document doc = uiApp.ActiveUIDocument.Document;
-            Autodesk.Revit.UI.Selection.Selection selectedElements = uiApp.ActiveUIDocument.Selection;
+            Autodesk.Revit.UI.Selection.Selection sel = uiApp.ActiveUIDocument.Selection;
             UIDocument uidoc = uiApp.ActiveUIDocument;
             #endregion
 
@@ -67,7 +67,7 @@ namespace PlugIn_Rev
                 return Autodesk.Revit.UI.Result.Cancelled;
             }
             //取得当前视图窗口大小和位置
-            global::Autodesk.Revit.DB.Rectangle recCurrentView = uiViewNow.GetWindowRectangle();
+            Autodesk.Revit.DB.Rectangle recCurrentView = uiViewNow.GetWindowRectangle();
             #endregion
 
             #region 预处理设置
@@ -97,12 +97,12 @@ namespace PlugIn_Rev
                     TaskDialogResult tResult = mainDialog.Show();
                     if (tResult == TaskDialogResult.CommandLink2)
                     {
-                        LevelShowWindow dig = new LevelShowWindow(doc);
+                        LevelShowWindow levelShowWindow = new LevelShowWindow(doc);
                         List<Level> levelShowList = PlugInCommonTool.GetSortedLevel(doc);
-                        dig.levList = levelShowList;
-                        dig.Left = (recCurrentView.Left + recCurrentView.Right) / 2 - dig.Width / 2;
-                        dig.Top = (recCurrentView.Top + recCurrentView.Bottom) / 2 - dig.Height / 2;
-                        dig.ShowDialog();
+                        levelShowWindow.levList = levelShowList;
+                        levelShowWindow.Left = (recCurrentView.Left + recCurrentView.Right) / 2 - levelShowWindow.Width / 2;
+                        levelShowWindow.Top = (recCurrentView.Top + recCurrentView.Bottom) / 2 - levelShowWindow.Height / 2;
+                        levelShowWindow.ShowDialog();
                         return Autodesk.Revit.UI.Result.Succeeded;
                     }
                 }
@@ -128,8 +128,8 @@ namespace PlugIn_Rev
             #region 建立进度条界面
             MyWindows.TheWindows thewindows = new MyWindows.TheWindows(recCurrentView);
             IntPtr ptr = System.Diagnostics.Process.GetCurrentProcess().MainWindowHandle;
-            WindowWrapper HandleForRevit3 = new WindowWrapper(ptr);
-            thewindows.Show(HandleForRevit3);
+            WindowWrapper revitWindow = new WindowWrapper(ptr);
+            thewindows.Show(revitWindow);
             thewindows.ProSet(0, 100);
             thewindows.ProSet(0, true, levelPrompt);
             #endregion
@@ -143,34 +143,34 @@ namespace PlugIn_Rev
             //获取大纲类型库
             FilteredElementCollector familyTpyeCollector = new FilteredElementCollector(doc);
             familyTpyeCollector.OfCategory(BuiltInCategory.OST_StructuralFraming).OfClass(typeof(FamilySymbol));
-            foreach (Element w in familyTpyeCollector) { ctWindow.comboBox_Beam.Items.Add(w.Name); }
+            foreach (Element beamType in familyTpyeCollector) { ctWindow.comboBox_Beam.Items.Add(beamType.Name); }
             if (ctWindow.comboBox_Beam.Items.Count > 0) { ctWindow.comboBox_Beam.SelectedIndex = 0; }
 
             familyTpyeCollector = new FilteredElementCollector(doc);
             familyTpyeCollector.OfCategory(BuiltInCategory.OST_StructuralColumns).OfClass(typeof(FamilySymbol));
-            foreach (Element w in familyTpyeCollector) { ctWindow.comboBox_Column.Items.Add(w.Name); }
+            foreach (Element columnType in familyTpyeCollector) { ctWindow.comboBox_Column.Items.Add(columnType.Name); }
             if (ctWindow.comboBox_Column.Items.Count > 0) { ctWindow.comboBox_Column.SelectedIndex = 0; }
 
             familyTpyeCollector = new FilteredElementCollector(doc);
             familyTpyeCollector.OfClass(typeof(WallType));
-            foreach (Element floorS in familyTpyeCollector) { ctWindow.comboBox_Wall.Items.Add(floorS.Name); }
+            foreach (Element wallType in familyTpyeCollector) { ctWindow.comboBox_Wall.Items.Add(wallType.Name); }
             if (ctWindow.comboBox_Wall.Items.Count > 0) { ctWindow.comboBox_Wall.SelectedIndex = 0; }
 
             familyTpyeCollector = new FilteredElementCollector(doc);
             familyTpyeCollector.OfClass(typeof(FloorType));
-            foreach (Element floorS in familyTpyeCollector) { ctWindow.comboBox_Floor.Items.Add(floorS.Name); }
+            foreach (Element floorType in familyTpyeCollector) { ctWindow.comboBox_Floor.Items.Add(floorType.Name); }
             if (ctWindow.comboBox_Floor.Items.Count > 0) { ctWindow.comboBox_Floor.SelectedIndex = 0; }
             #endregion
 
             SetActiveWindow(active);
-            while (true)//for
+            while (true)
             {
                 #region 获取构件选择区域的PickedBox
                 PickedBox pickB = null;
                 //try 为达到按ESC退出循环并结束本方法的目的
                 try
                 {
-                    pickB = selectedElements.PickBox(PickBoxStyle.Enclosing, "拖拽鼠标框选多层编辑的范围");
+                    pickB = sel.PickBox(PickBoxStyle.Enclosing, "拖拽鼠标框选多层编辑的范围");
                 }
                 catch
                 {
@@ -210,20 +210,20 @@ namespace PlugIn_Rev
                 List<Element> beamSelected = new List<Element> { };
                 if (typewithLevel[0] == "梁/")
                 {
-                    beamSelected = PlugInMethodSet.SelectBeamByRect_Rev(doc, myPt1, myPt2, typeCollection, selectedElements);
-                    foreach (Element oo in beamSelected) { elemIDs.Add(oo.Id); }
+                    beamSelected = PlugInMethodSet.SelectBeamByRect_Rev(doc, myPt1, myPt2, typeCollection, sel);
+                    foreach (Element elem in beamSelected) { elemIDs.Add(elem.Id); }
                 }
                 List<Element> columnSelected = new List<Element> { };
                 if (typewithLevel[1] == "柱/")
                 {
-                    columnSelected = PlugInMethodSet.SelectColumnByRect_Rev(doc, myPt1, myPt2, typeCollection, selectedElements);
-                    foreach (Element oo in columnSelected) { elemIDs.Add(oo.Id); }
+                    columnSelected = PlugInMethodSet.SelectColumnByRect_Rev(doc, myPt1, myPt2, typeCollection, sel);
+                    foreach (Element elem in columnSelected) { elemIDs.Add(elem.Id); }
                 }
                 List<Element> wallSelected = new List<Element> { };
                 if (typewithLevel[2] == "墙/")
                 {
-                    wallSelected = PlugInMethodSet.SelectWallByRect_Rev(doc, myPt1, myPt2, typeCollection, selectedElements);
-                    foreach (Element oo in wallSelected) { elemIDs.Add(oo.Id); }
+                    wallSelected = PlugInMethodSet.SelectWallByRect_Rev(doc, myPt1, myPt2, typeCollection, sel);
+                    foreach (Element elem in wallSelected) { elemIDs.Add(elem.Id); }
                 }
                 List<Element> floorSelected = new List<Element>{ };
                 double zDown = UnitUtils.Convert(double.Parse(typewithLevel[typewithLevel.Count - 1]), DisplayUnitType.DUT_MILLIMETERS, DisplayUnitType.DUT_DECIMAL_FEET);
@@ -231,8 +231,8 @@ namespace PlugIn_Rev
                 double zUp = UnitUtils.Convert(double.Parse(typewithLevel[typewithLevel.Count - 3]), DisplayUnitType.DUT_MILLIMETERS, DisplayUnitType.DUT_DECIMAL_FEET);
                 if (typewithLevel[3] == "板/")
                 {
-                    floorSelected = PlugInMethodSet.SelectFloorByRect_Rev(doc, myPt1, myPt2, typeCollection, zUp, zMid, zDown, selectedElements);
-                    foreach (Element oo in floorSelected) { elemIDs.Add(oo.Id); }
+                    floorSelected = PlugInMethodSet.SelectFloorByRect_Rev(doc, myPt1, myPt2, typeCollection, zUp, zMid, zDown, sel);
+                    foreach (Element elem in floorSelected) { elemIDs.Add(elem.Id); }
                 }
                 #endregion
                 #region 若构件集合为空，重新开始循环
@@ -243,7 +243,7 @@ namespace PlugIn_Rev
                 }
                 #endregion
                 // UI被选择集高亮显示被选中构件
-                selectedElements.SetElementIds(elemIDs);
+                sel.SetElementIds(elemIDs);
 
                 #region 进度条设置状态和操作数量并设置变更类型
                 //进度条设置状态
@@ -309,63 +309,63 @@ namespace PlugIn_Rev
 
                 //变更类型
                 thewindows.ProSet(29, true, "梁类型变更，请稍候......");
-                foreach (Element w in beamSelected)
+                foreach (Element elem in beamSelected)
                 {
-                    FilteredElementCollector tyIDs = new FilteredElementCollector(doc);
-                    tyIDs.OfCategory(BuiltInCategory.OST_StructuralFraming).OfClass(typeof(FamilySymbol));
+                    FilteredElementCollector typeCollector = new FilteredElementCollector(doc);
+                    typeCollector.OfCategory(BuiltInCategory.OST_StructuralFraming).OfClass(typeof(FamilySymbol));
                     FamilySymbol myFS = null;
                     int n = 0;//按下拉框中的序号取类型（不同族可有同名类型）
-                    foreach (Element tId in tyIDs)
+                    foreach (Element typeElem in typeCollector)
                     {
                         if (n++ == ctWindow.comboBox_Beam.SelectedIndex)
-                            myFS = tId as FamilySymbol;
+                            myFS = typeElem as FamilySymbol;
                     }
-                    if (myFS != null) (w as FamilyInstance).Symbol = myFS;
+                    if (myFS != null) (elem as FamilyInstance).Symbol = myFS;
                 }
 
                 thewindows.ProSet(45, true, "柱类型变更，请稍候......");
-                foreach (Element w in columnSelected)
+                foreach (Element elem in columnSelected)
                 {
-                    FilteredElementCollector tyIDs = new FilteredElementCollector(doc);
-                    tyIDs.OfCategory(BuiltInCategory.OST_StructuralColumns).OfClass(typeof(FamilySymbol));
+                    FilteredElementCollector typeCollector = new FilteredElementCollector(doc);
+                    typeCollector.OfCategory(BuiltInCategory.OST_StructuralColumns).OfClass(typeof(FamilySymbol));
                     FamilySymbol myFS = null;
                     int n = 0;
-                    foreach (Element tId in tyIDs)
+                    foreach (Element typeElem in typeCollector)
                     {
                         if (n++ == ctWindow.comboBox_Column.SelectedIndex)
-                            myFS = tId as FamilySymbol;
+                            myFS = typeElem as FamilySymbol;
                     }
-                    if (myFS != null) (w as FamilyInstance).Symbol = myFS;
+                    if (myFS != null) (elem as FamilyInstance).Symbol = myFS;
                 }
 
                 thewindows.ProSet(66, true, "墙类型变更，请稍候......");
                 foreach (Element w in wallSelected)
                 {
-                    FilteredElementCollector tyIDs = new FilteredElementCollector(doc);
-                    tyIDs.OfClass(typeof(WallType));
-                    WallType myFS = null;
+                    FilteredElementCollector typeCollector = new FilteredElementCollector(doc);
+                    typeCollector.OfClass(typeof(WallType));
+                    WallType newType = null;
                     int n = 0;
-                    foreach (Element tId in tyIDs)
+                    foreach (Element typeElem in typeCollector)
                     {
                         if (n++ == ctWindow.comboBox_Wall.SelectedIndex)
-                            myFS = tId as WallType;
+                            newType = typeElem as WallType;
                     }
-                    if (myFS != null) (w as Wall).WallType = myFS;
+                    if (newType != null) (w as Wall).WallType = newType;
                 }
 
                 thewindows.ProSet(77, true, "板类型变更，请稍候......");
-                foreach (Element w in floorSelected)
+                foreach (Element elem in floorSelected)
                 {
-                    FilteredElementCollector tyIDs = new FilteredElementCollector(doc);
-                    tyIDs.OfClass(typeof(FloorType));
-                    FloorType myFS = null;
+                    FilteredElementCollector typeCollector = new FilteredElementCollector(doc);
+                    typeCollector.OfClass(typeof(FloorType));
+                    FloorType newType = null;
                     int n = 0;
-                    foreach (Element tId in tyIDs)
+                    foreach (Element typeElem in typeCollector)
                     {
                         if (n++ == ctWindow.comboBox_Floor.SelectedIndex)
-                            myFS = tId as FloorType;
+                            newType = typeElem as FloorType;
                     }
-                    if (myFS != null) (w as Floor).FloorType = myFS;
+                    if (newType != null) (elem as Floor).FloorType = newType;
                 }
 
                 thewindows.ProSet(88, true, "模型更新，请稍候......");
@@ -375,7 +375,7 @@ namespace PlugIn_Rev
 
                 thewindows.ProSet(100, true, "类型变更操作完成......");
                 thewindows.ProSet(0, true, "继续框选类型变更构件或按ESC退出......");
-                selectedElements.SetElementIds(new List<ElementId> { });
+                sel.SetElementIds(new List<ElementId> { });
                 #endregion
             }
         }

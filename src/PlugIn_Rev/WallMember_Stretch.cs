@@ -34,10 +34,9 @@ namespace PlugIn_Rev
             UIDocument uidoc = uiapp.ActiveUIDocument;
             Document doc = uidoc.Document;
             Selection sel = uidoc.Selection;
-            UIDocument uiDoc = uiapp.ActiveUIDocument;
             View vBef = doc.ActiveView;
             UIView uiView = null;
-            IList<UIView> uiViews = uiDoc.GetOpenUIViews();
+            IList<UIView> uiViews = uidoc.GetOpenUIViews();
             foreach (UIView uv in uiViews)
             {
                 if (uv.ViewId.Equals(vBef.Id))
@@ -52,20 +51,19 @@ namespace PlugIn_Rev
                 return Result.Cancelled;
             }
 
-            Autodesk.Revit.DB.Rectangle wdlt = uiView.GetWindowRectangle();
-            IList<XYZ> coners = uiView.GetZoomCorners();
-            int wwh = 20;
+            Autodesk.Revit.DB.Rectangle rect = uiView.GetWindowRectangle();
+            int barHeight = 20;
             FunctiondataShowWithhookWindow funcwind = new FunctiondataShowWithhookWindow();
-            funcwind.Width = wdlt.Right - wdlt.Left;
-            funcwind.MaxWidth = wdlt.Right - wdlt.Left;
-            funcwind.MinWidth = wdlt.Right - wdlt.Left;
-            funcwind.Height = wwh;
-            funcwind.MaxHeight = wwh;
-            funcwind.MinHeight = wwh;
-            funcwind.Left = wdlt.Left;
-            funcwind.Top = wdlt.Bottom;
-            funcwind.listBox.Width = wdlt.Right - wdlt.Left;
-            funcwind.listBox.Height = wwh;
+            funcwind.Width = rect.Right - rect.Left;
+            funcwind.MaxWidth = rect.Right - rect.Left;
+            funcwind.MinWidth = rect.Right - rect.Left;
+            funcwind.Height = barHeight;
+            funcwind.MaxHeight = barHeight;
+            funcwind.MinHeight = barHeight;
+            funcwind.Left = rect.Left;
+            funcwind.Top = rect.Bottom;
+            funcwind.listBox.Width = rect.Right - rect.Left;
+            funcwind.listBox.Height = barHeight;
             funcwind.Show();
             SetActiveWindow(active);
             funcwind.listBox.Items.Add("按住鼠标并拖拽框选需要拉升的区域[Esc退出]");
@@ -80,12 +78,12 @@ namespace PlugIn_Rev
                 funcwind.Close();
                 return Result.Cancelled;
             }
-            SpeedUpForm speedformHighdivide = new SpeedUpForm();
-            speedformHighdivide.Width = wdlt.Right - wdlt.Left;
-            speedformHighdivide.Height = wwh;
-            speedformHighdivide.Left = wdlt.Left;
-            speedformHighdivide.Top = wdlt.Bottom - wwh;
-            speedformHighdivide.ShowDialog();
+            SpeedUpForm speedUpForm = new SpeedUpForm();
+            speedUpForm.Width = rect.Right - rect.Left;
+            speedUpForm.Height = barHeight;
+            speedUpForm.Left = rect.Left;
+            speedUpForm.Top = rect.Bottom - barHeight;
+            speedUpForm.ShowDialog();
 
 
             funcwind.listBox.Items[0] = "点选指定拉伸的第一点......";
@@ -106,14 +104,14 @@ namespace PlugIn_Rev
 
             TransparentForm transparentForm = new TransparentForm(uiView);
             transparentForm.revitpoint0 = point;
-            transparentForm.rect = wdlt;
+            transparentForm.rect = rect;
             transparentForm.conerpList = uiView.GetZoomCorners();
-            transparentForm.screenpoint0 = PlugInCommonTool.RevitPointToScreenPoint(transparentForm.revitpoint0, wdlt, transparentForm.conerpList[0], transparentForm.conerpList[1]);
+            transparentForm.screenpoint0 = PlugInCommonTool.RevitPointToScreenPoint(transparentForm.revitpoint0, rect, transparentForm.conerpList[0], transparentForm.conerpList[1]);
             transparentForm.Show();
-            transparentForm.Width = wdlt.Right - wdlt.Left;
-            transparentForm.Height = wdlt.Bottom - wdlt.Top;
-            transparentForm.Top = wdlt.Top;
-            transparentForm.Left = wdlt.Left;
+            transparentForm.Width = rect.Right - rect.Left;
+            transparentForm.Height = rect.Bottom - rect.Top;
+            transparentForm.Top = rect.Top;
+            transparentForm.Left = rect.Left;
             SetActiveWindow(active);
             Autodesk.Revit.DB.XYZ point1 = null;
             try
