@@ -72,8 +72,8 @@ namespace PlugIn_Rev
         {
             for (int i = listBox1.SelectedItems.Count - 1; i >= 0; i--)
             {
-                listBox2.Items.Insert(0, listBox1.SelectedItems[i] as String);
-                listBox1.Items.Remove(listBox1.SelectedItems[i] as String);
+                listBox2.Items.Insert(0, listBox1.SelectedItems[i]);
+                listBox1.Items.Remove(listBox1.SelectedItems[i]);
             }
             SortListboxItem(listBox2);
         }
@@ -83,8 +83,8 @@ namespace PlugIn_Rev
         {
             for (int i = listBox2.SelectedItems.Count - 1; i >= 0; i--)
             {
-                listBox1.Items.Insert(0, listBox2.SelectedItems[i] as String);
-                listBox2.Items.Remove(listBox2.SelectedItems[i] as String);
+                listBox1.Items.Insert(0, listBox2.SelectedItems[i]);
+                listBox2.Items.Remove(listBox2.SelectedItems[i]);
             }
             SortListboxItem(listBox1);
         }
@@ -94,8 +94,8 @@ namespace PlugIn_Rev
         {
             for (int i = listBox1.Items.Count - 1; i >= 0; i--)
             {
-                listBox2.Items.Add(listBox1.Items[i] as String);
-                listBox1.Items.Remove(listBox1.Items[i] as String);
+                listBox2.Items.Add(listBox1.Items[i]);
+                listBox1.Items.Remove(listBox1.Items[i]);
             }
             SortListboxItem(listBox2);
         }
@@ -105,8 +105,8 @@ namespace PlugIn_Rev
         {
             for (int i = listBox2.Items.Count - 1; i >= 0; i--)
             {
-                listBox1.Items.Add(listBox2.Items[i] as String);
-                listBox2.Items.Remove(listBox2.Items[i] as String);
+                listBox1.Items.Add(listBox2.Items[i]);
+                listBox2.Items.Remove(listBox2.Items[i]);
             }
             SortListboxItem(listBox1);
         }
@@ -159,7 +159,6 @@ namespace PlugIn_Rev
         //释放鼠标左键，进入普通模式
         private void listBox1_PreviewMouseUp(object sender, MouseButtonEventArgs e)
         {
-            ListBoxItem item = sender as ListBoxItem;
             inMouseSelectionMode = false;
 
             //选择多项
@@ -412,7 +411,7 @@ namespace PlugIn_Rev
                 {
                     if (BRM.Symbol.Name == BRMtype.Name)
                     {
-                        Parameter temppara=(BRM as Element).get_Parameter(BuiltInParameter.HOST_VOLUME_COMPUTED);
+                        Parameter temppara=BRM.get_Parameter(BuiltInParameter.HOST_VOLUME_COMPUTED);
                         BRMvolume = BRMvolume + temppara.AsDouble();
                     }
                 }
@@ -429,7 +428,7 @@ namespace PlugIn_Rev
                 {
                     if (CLM.Symbol.Name == CLMtype.Name)
                     {
-                        Parameter temppara=(CLM as Element).get_Parameter(BuiltInParameter.HOST_VOLUME_COMPUTED);
+                        Parameter temppara=CLM.get_Parameter(BuiltInParameter.HOST_VOLUME_COMPUTED);
                         CLMvolume = CLMvolume + temppara.AsDouble();
                     }
                 }
@@ -446,7 +445,7 @@ namespace PlugIn_Rev
                 {
                     if (WAL.WallType.Name == WALtype.Name)
                     {
-                        Parameter temppara=(WAL as Element).get_Parameter(BuiltInParameter.HOST_VOLUME_COMPUTED);
+                        Parameter temppara=WAL.get_Parameter(BuiltInParameter.HOST_VOLUME_COMPUTED);
                         WALvolume = WALvolume + temppara.AsDouble();
                     }
                 }
@@ -463,7 +462,7 @@ namespace PlugIn_Rev
                 {
                     if (FLO.FloorType.Name == FLOtype.Name)
                     {
-                        Parameter temppara=(FLO as Element).get_Parameter(BuiltInParameter.HOST_VOLUME_COMPUTED);
+                        Parameter temppara=FLO.get_Parameter(BuiltInParameter.HOST_VOLUME_COMPUTED);
                         FLOvlume = FLOvlume + temppara.AsDouble();
                     }
                 }
@@ -480,7 +479,7 @@ namespace PlugIn_Rev
                 {
                     if (FUM.Symbol.Name == FUMtype.Name)
                     {
-                        Parameter temppara=(FUM as Element).get_Parameter(BuiltInParameter.HOST_VOLUME_COMPUTED);
+                        Parameter temppara=FUM.get_Parameter(BuiltInParameter.HOST_VOLUME_COMPUTED);
                         FUMvolume = FUMvolume + temppara.AsDouble();
                     }
                 }
@@ -532,7 +531,6 @@ namespace PlugIn_Rev
         //释放鼠标左键，进入普通模式
         private void listBox2_PreviewMouseUp(object sender, MouseButtonEventArgs e)
         {
-            ListBoxItem item = sender as ListBoxItem;
             inMouseSelectionMode = false;
             
             //选择多项
@@ -659,7 +657,7 @@ namespace PlugIn_Rev
         }
 
         //全选
-        private void button_OK_ChooseAll_Click(object sender, RoutedEventArgs e)
+        private void button_ChooseAll_Click(object sender, RoutedEventArgs e)
         {
             checkBox_L.IsChecked = true;
             checkBox_Z.IsChecked=true;
@@ -669,7 +667,7 @@ namespace PlugIn_Rev
         }
 
         //全不选
-        private void button_OK_ChooseNone_Click(object sender, RoutedEventArgs e)
+        private void button_ChooseNone_Click(object sender, RoutedEventArgs e)
         {
             checkBox_L.IsChecked = false;
             checkBox_Z.IsChecked = false;

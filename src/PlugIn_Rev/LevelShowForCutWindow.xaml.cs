@@ -23,7 +23,7 @@ namespace PlugIn_Rev
             InitializeComponent();
         }
         /// <summary>
-        /// 对控件intemser字符串进行排序
+        /// 对控件Items字符串进行排序
         /// </summary>
         private void SortListboxItem(ListBox listbox)
         {
@@ -119,25 +119,24 @@ namespace PlugIn_Rev
         }
         private void listBox1_PreviewMouseUp(object sender, MouseButtonEventArgs e)
         {
-            ListBoxItem listBoxItem = sender as ListBoxItem;
             inMouseSelectionMode = false;
             if (listBox1.SelectedIndex != -1 && selectedItems.Count != 0 && selectedItems.Count != 1)
             {
-                int mH = -1;
-                int mL = listBox1.Items.Count;
+                int iMax = -1;
+                int iMin = listBox1.Items.Count;
                 foreach (ListBoxItem item in selectedItems)
                 {
-                    if (listBox1.Items.IndexOf(item.Content) > mH)
-                        mH = listBox1.Items.IndexOf(item.Content);
-                    if (listBox1.Items.IndexOf(item.Content) < mL)
-                        mL = listBox1.Items.IndexOf(item.Content);
+                    if (listBox1.Items.IndexOf(item.Content) > iMax)
+                        iMax = listBox1.Items.IndexOf(item.Content);
+                    if (listBox1.Items.IndexOf(item.Content) < iMin)
+                        iMin = listBox1.Items.IndexOf(item.Content);
                 }
-                if (listBox1.SelectedIndex > mH)
-                    mH = listBox1.SelectedIndex;
-                if (listBox1.SelectedIndex < mL)
-                    mL = listBox1.SelectedIndex;
+                if (listBox1.SelectedIndex > iMax)
+                    iMax = listBox1.SelectedIndex;
+                if (listBox1.SelectedIndex < iMin)
+                    iMin = listBox1.SelectedIndex;
                 listBox1.SelectedItems.Clear();
-                for (int i = mL; i <= mH; i++)
+                for (int i = iMin; i <= iMax; i++)
                     listBox1.SelectedItems.Add(listBox1.Items[i]);
             }
         }
@@ -203,25 +202,24 @@ namespace PlugIn_Rev
         }
         private void listBox2_PreviewMouseUp(object sender, MouseButtonEventArgs e)
         {
-            ListBoxItem listBoxItem = sender as ListBoxItem;
             inMouseSelectionMode = false;
             if (listBox2.SelectedIndex != -1 && selectedItems.Count != 0 && selectedItems.Count != 1)
             {
-                int mH = -1;
-                int mL = listBox2.Items.Count;
+                int iMax = -1;
+                int iMin = listBox2.Items.Count;
                 foreach (ListBoxItem item in selectedItems)
                 {
-                    if (listBox2.Items.IndexOf(item.Content) > mH)
-                        mH = listBox2.Items.IndexOf(item.Content);
-                    if (listBox2.Items.IndexOf(item.Content) < mL)
-                        mL = listBox2.Items.IndexOf(item.Content);
+                    if (listBox2.Items.IndexOf(item.Content) > iMax)
+                        iMax = listBox2.Items.IndexOf(item.Content);
+                    if (listBox2.Items.IndexOf(item.Content) < iMin)
+                        iMin = listBox2.Items.IndexOf(item.Content);
                 }
-                if (listBox2.SelectedIndex > mH)
-                    mH = listBox2.SelectedIndex;
-                if (listBox2.SelectedIndex < mL)
-                    mL = listBox2.SelectedIndex;
+                if (listBox2.SelectedIndex > iMax)
+                    iMax = listBox2.SelectedIndex;
+                if (listBox2.SelectedIndex < iMin)
+                    iMin = listBox2.SelectedIndex;
                 listBox2.SelectedItems.Clear();
-                for (int i = mL; i <= mH; i++)
+                for (int i = iMin; i <= iMax; i++)
                     listBox2.SelectedItems.Add(listBox2.Items[i]);
             }
         }

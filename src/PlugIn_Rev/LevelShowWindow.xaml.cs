@@ -133,7 +133,6 @@ namespace PlugIn_Rev
         }
         private void listBox1_PreviewMouseUp(object sender, MouseButtonEventArgs e)
         {
-            ListBoxItem item = sender as ListBoxItem;
             inMouseSelectionMode = false;
             if (this.listBox1.SelectedIndex != -1 && selectedItems.Count > 0 && selectedItems.Count != 1)
             {
@@ -211,7 +210,6 @@ namespace PlugIn_Rev
 
         private void listBox2_PreviewMouseUp(object sender, MouseButtonEventArgs e)
         {
-            ListBoxItem item = sender as ListBoxItem;
             inMouseSelectionMode = false;
             if (this.listBox2.SelectedIndex != -1 && selectedItems.Count > 0 && selectedItems.Count != 1)
             {
@@ -308,8 +306,8 @@ namespace PlugIn_Rev
                 else
                     this.checkBox_Floor.IsChecked = false;
 
-                string com = sr.ReadLine();
-                if (com == "FloorNum[0]")
+                string firstline = sr.ReadLine();
+                if (firstline == "FloorNum[0]")
                 {
                     sr.Close();
                     sr.Dispose();

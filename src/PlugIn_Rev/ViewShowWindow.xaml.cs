@@ -121,7 +121,6 @@ namespace PlugIn_Rev
 
         private void listBox1_PreviewMouseUp(object sender, MouseButtonEventArgs e)
         {
-            ListBoxItem item = (sender as ListBoxItem);
             inMouseSelectionMode = false;
             if (listBox1.SelectedIndex != -1 && selectedItems.Count != 0 && selectedItems.Count != 1)
             {
@@ -212,7 +211,6 @@ namespace PlugIn_Rev
 
         private void listBox2_PreviewMouseUp(object sender, MouseButtonEventArgs e)
         {
-            ListBoxItem item = (sender as ListBoxItem);
             inMouseSelectionMode = false;
             if (listBox2.SelectedIndex != -1 && selectedItems.Count != 0 && selectedItems.Count != 1)
             {
@@ -243,7 +241,6 @@ namespace PlugIn_Rev
 
         private void listBox3_PreviewMouseUp(object sender, MouseButtonEventArgs e)
         {
-            ListBoxItem item = (sender as ListBoxItem);
             inMouseSelectionMode = false;
             if (listBox3.SelectedIndex != -1 && selectedItems.Count != 0 && selectedItems.Count != 1)
             {
@@ -282,7 +279,7 @@ namespace PlugIn_Rev
             foreach (ZGCData i in zgcdataList) i.IsZGCChecked = false;
         }
 
-        private void button_Click(object sender, RoutedEventArgs e)
+        private void button_Filter_Click(object sender, RoutedEventArgs e)
         {
             FilteredElementCollector coll = new FilteredElementCollector(doc);
             coll.OfClass(typeof(View));
@@ -290,7 +287,7 @@ namespace PlugIn_Rev
             List<string> LevNameList = new List<string>();
             List<string> ZGCNameList = new List<string>();
 
-            List<Element> selectedItemList = new List<Element>();
+            List<Element> filteredViewList = new List<Element>();
 
             foreach (ZGCData i in zgcdataList) if (i.IsZGCChecked) ZGCNameList.Add(i.ZGCname); 
             foreach (object i in listBox2.Items)    LevNameList.Add(i as string);
@@ -299,11 +296,11 @@ namespace PlugIn_Rev
             {
                 if (itm.GetParameters("子规程").Count <= 0 || (itm as View).GenLevel == null) continue;
                 if (ZGCNameList.Contains( itm.GetParameters("子规程").First().AsString()) && LevNameList.Contains((itm as View).GenLevel.Name))
-                    selectedItemList.Add(itm);
+                    filteredViewList.Add(itm);
             }
 
             listBox3.Items.Clear();
-            foreach (Element i in selectedItemList)   listBox3.Items.Add(i.Name);
+            foreach (Element i in filteredViewList)   listBox3.Items.Add(i.Name);
         }
 
         private void listBox3_MouseDoubleClick(object sender, MouseButtonEventArgs e)
@@ -311,7 +308,7 @@ namespace PlugIn_Rev
             listBox3.Items.Remove(listBox3.SelectedItem);
         }
 
-        private void button5_Click(object sender, RoutedEventArgs e)
+        private void button_Delete_Click(object sender, RoutedEventArgs e)
         {
             for (int i = listBox3.SelectedItems.Count - 1; i >= 0; i--)
                 listBox3.Items.Remove(listBox3.SelectedItems[i]);

@@ -91,7 +91,6 @@ namespace PlugIn_Rev.PlugInWindows{
         {
             PlugInMethod PlugInM = new PlugInMethod();
             Document doc = uiapp.ActiveUIDocument.Document;
-            UIDocument uidoc = uiapp.ActiveUIDocument;
             Autodesk.Revit.ApplicationServices.Application app = commandData.Application.Application;
 
             using (Transaction trans = new Transaction(doc, "设置-颜色过滤器"))
@@ -134,20 +133,20 @@ namespace PlugIn_Rev.PlugInWindows{
                 else if (this.key == 7)
                     this.dataList = PlugInM.CheckColumnTypeByColor_Rev(doc, app);
                 
-                List<namedata> ItemCollection = new List<namedata>();
+                List<namedata> nameItems = new List<namedata>();
                 foreach (string str in dataList)
                 {
                     namedata ndata = new namedata();
                     ndata.Names = str;
-                    ItemCollection.Add(ndata);
+                    nameItems.Add(ndata);
                 }
                 
-                datagrid.ItemsSource = ItemCollection;
+                datagrid.ItemsSource = nameItems;
                 List<Autodesk.Revit.DB.Color> tempColors = PlugInCommonTool.GetColorGroup(dataList.Count, app.BackgroundColor);
                 for (int i = 1; i <= dataList.Count; i++)
                 {
-                    SolidColorBrush ww = new SolidColorBrush(System.Windows.Media.Color.FromRgb(tempColors[i].Red, tempColors[i].Green, tempColors[i].Blue));
-                    datagrid.GetCell(i - 1, 0).Background = ww;
+                    SolidColorBrush brush = new SolidColorBrush(System.Windows.Media.Color.FromRgb(tempColors[i].Red, tempColors[i].Green, tempColors[i].Blue));
+                    datagrid.GetCell(i - 1, 0).Background = brush;
                 }
                 
                 foreach (ElementId eId in filterIds)

@@ -17,14 +17,14 @@ namespace PlugIn_Rev.PlugInWindows
             this.commandData = commandData;
             this.InitializeComponent();
         }
-        CheckByColorExecuteEvent Exc = null;
-        ExternalEvent eventHandler = null;
+        CheckByColorExecuteEvent handler = null;
+        ExternalEvent externalEvent = null;
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
-            Exc = new CheckByColorExecuteEvent();
-            Exc.commandData = commandData;
-            Exc.buttonOK = this.button;
-            eventHandler = ExternalEvent.Create(Exc);
+            handler = new CheckByColorExecuteEvent();
+            handler.commandData = commandData;
+            handler.buttonOK = this.button;
+            externalEvent = ExternalEvent.Create(handler);
         }
 
 
@@ -33,7 +33,7 @@ namespace PlugIn_Rev.PlugInWindows
         int fuctionkey = 0;
         private void button_Click(object sender, RoutedEventArgs e)
         {
-            Exc.datagrid = dataGrid;
+            handler.datagrid = dataGrid;
             if (radioButton1.IsChecked == true)
             {
                 fuctionkey = 1;
@@ -69,26 +69,26 @@ namespace PlugIn_Rev.PlugInWindows
                 fuctionkey = 7;
                 dataGrid.Columns[1].Header = "柱类型名称";
             }
-            Exc.key = fuctionkey;
-            eventHandler.Raise();
+            handler.key = fuctionkey;
+            externalEvent.Raise();
 
             
         }
-        private void button_Copy_Click(object sender, RoutedEventArgs e)
+        private void button_Clear_Click(object sender, RoutedEventArgs e)
         {
             fuctionkey = 0;
-            Exc.key = fuctionkey;
+            handler.key = fuctionkey;
 
-            eventHandler.Raise();
+            externalEvent.Raise();
             this.Close();
         }
 
-        private void button_Copy2_Click(object sender, RoutedEventArgs e)
+        private void button_Close_Click(object sender, RoutedEventArgs e)
         {
             fuctionkey = -1;
-            Exc.key = fuctionkey;
+            handler.key = fuctionkey;
 
-            eventHandler.Raise();
+            externalEvent.Raise();
             this.Close();
         }
 

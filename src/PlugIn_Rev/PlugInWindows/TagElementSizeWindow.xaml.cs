@@ -46,7 +46,7 @@ namespace PlugIn_Rev.PlugInWindows
             PlugIn003001SaveComInfo();
             this.Close();
         }
-        //应用
+        //关联视图
         private void button_Views_Click(object sender, RoutedEventArgs e)
         {
             vsWindow.ShowDialog();
@@ -179,14 +179,14 @@ namespace PlugIn_Rev.PlugInWindows
                 {
                     ZGCData mzgcdata = new ZGCData();
                     mzgcdata.ZGCname = curzgcname;
-                    int exist = zgcnameList.IndexOf(curzgcname);
-                    if (exist == -1)
+                    int index = zgcnameList.IndexOf(curzgcname);
+                    if (index == -1)
                         mzgcdata.IsZGCChecked = false;
                     else
                     {
-                        if (zgccheckedList[exist] == "0")
+                        if (zgccheckedList[index] == "0")
                             mzgcdata.IsZGCChecked = false;
-                        else if (zgccheckedList[exist] == "1")
+                        else if (zgccheckedList[index] == "1")
                             mzgcdata.IsZGCChecked = true;
                     }
                     vsWindow.zgcdataList.Add(mzgcdata);
